@@ -1,0 +1,14 @@
+/// <summary>
+/// Project data being sold in the game via Apple's IAP interface. (i.e. an "item" is a concept like "200 gold coin" in game)
+/// </summary>
+public class AppleIAPItem
+{
+    public string title = string.Empty; // title of the item as indicated on the in-app store
+    public string description = string.Empty; // description of the item as indicated on the in-app store
+    /// <summary>
+    /// Parsed after every character except digits, '.' and '^' is removed. For example, "$1,299.99"
+    /// becomes 1299.99.
+    /// </summary>
+    public float price = 0f; // price of the item as indicated on the in-app store (* warning: this is not precise)
+    public string currency = string.Empty; // currency of the item as indicated on the in-app store
+}

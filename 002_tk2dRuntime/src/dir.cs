@@ -1,0 +1,11 @@
+using System.Collections; // For IEnumerator
+
+// NOTE: this file was auto-generated; do not edit directly.
+// Regenerate by running GenumParse.
+
+public enum dir {
+    n,
+    e,
+    s,
+    w,
+}

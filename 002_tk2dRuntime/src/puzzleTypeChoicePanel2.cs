@@ -1,0 +1,150 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Board list panel. It builds one button per carousel group once, after the package list has
+/// loaded, and refreshes the button text and colors on each show.
+/// </summary>
+public class puzzleTypeChoicePanel2 : MonoBehaviour
+{
+    #region Fields
+
+    private ScrollPanel scrollPanel;
+    private Transform slidingPanel;
+    private bool isListLoaded = false;
+    private List<puzzleTypeChoiceButton> buttons;
+
+    #endregion
+
+    #region Methods
+
+    private void Start()
+    {
+        scrollPanel = transform.FindChild("ScrollPanel").GetComponent<ScrollPanel>();
+        slidingPanel = scrollPanel.transform.FindChild("slidingPanel");
+        StartCoroutine(WaitForPackageManagerReady());
+    }
+
+    /// <summary>
+    /// Waits until packages are loaded before building, because Start may run before PackageManager
+    /// is ready.
+    /// </summary>
+    private IEnumerator WaitForPackageManagerReady()
+    {
+        yield return WaitFor.True(() => PackageManager.PackageListLoaded);
+        print("puzzleTypeChoicePanel2: PackageListLoaded");
+        EnsureListLoaded();
+        UpdateDynamicData();
+    }
+
+    /// <summary>
+    /// EnsureListLoaded may run here before the package list loads. If so, the flag is set and the
+    /// list is never rebuilt.
+    /// </summary>
+    private void OnBeforeShow()
+    {
+        backButton.inst.Show();
+        EnsureListLoaded();
+        UpdateDynamicData();
+        headerScript.inst.SetTitle("SELECT BOARD");
+        scrollPanel.ReturnToTop();
+    }
+
+    private void OnDismiss()
+    {
+        globals.BackButtonAction = null;
+    }
+
+    private void UpdateDynamicData()
+    {
+        foreach (var button in buttons)
+        {
+            button.FillOut();
+        }
+    }
+
+    private void EnsureListLoaded()
+    {
+        if (!isListLoaded)
+        {
+            isListLoaded = true;
+
+            {
+                float y = -300f;
+
+                // remove all the buttons
+
+                Util.DestroyChildren(slidingPanel);
+
+                buttons = new List<puzzleTypeChoiceButton>();
+                for (int pc = 0; pc < PackageManager.CarouselGroups.Count; pc++)
+                {
+                    CarouselGroup package = PackageManager.CarouselGroups[pc];
+                    GameObject draggable2Prefab = Resources.Load("PuzzleTypeChoiceButton") as GameObject;
+                    GameObject draggable2GO = Instantiate(draggable2Prefab) as GameObject;
+                    puzzleTypeChoiceButton button = draggable2GO.GetComponent<puzzleTypeChoiceButton>();
+
+                    buttons.Add(button);
+
+                    // The group's index is stored as the button id. The press handler parses it
+                    // back, so it must stay aligned with CarouselGroups.
+                    draggable2GO.GetComponent<dataBag>().Id = pc.ToString();
+                    draggable2GO.GetComponent<tk2dButton>().ButtonPressedEvent += puzzleTypeChoicePanel2_ButtonPressedEvent;
+
+                    button.Title = package.DisplayName;
+                    button.looseKeys = package.looseKeys;
+                    button.adjacentKeys = package.adjacentKeys;
+                    button.SetPackageStatuses(package);
+                    int numPackages = 0;
+                    int numLockedPackages = 0;
+                    int numPuzzles = 0;
+                    int numCompleted = 0;
+                    foreach (Package pk in PackageManager.Packages)
+                    {
+                        if (pk.CarouselGroup == package)
+                        {
+                            numPackages++;
+                            if (pk.IsLocked) numLockedPackages++;
+                            numPuzzles += pk.PuzzleCount;
+                            numCompleted += pk.CompletedCount;
+                        }
+                    }
+                    // A group with zero puzzles gives 0/0. That is NaN in float, and casting it to
+                    // int gives an undefined value.
+                    int percentComplete = (int) (100f*numCompleted/numPuzzles);
+                    button.PercentComplete = percentComplete;
+                    button.packageCount = numPackages;
+
+                    draggable2GO.transform.parent = slidingPanel;
+                    // Buttons are stacked 380 apart starting at y = -300. The scroll extent is -y
+                    // - 800. For example, 3 groups leave y at -1440, giving an extent of 640.
+                    draggable2GO.transform.localPosition = new Vector3(4f + 112f, y, -0.1f);
+                    y -= 380f;
+                }
+                scrollPanel.Initialize(-200f, -y - 800f);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Scroll drags also raise button presses, so presses are ignored while the panel is still
+    /// moving.
+    /// </summary>
+    private void puzzleTypeChoicePanel2_ButtonPressedEvent(tk2dButton source)
+    {
+        // ignore touches while scrolling
+        if (scrollPanel.IsMoving())
+            return;
+
+        string id = source.GetComponent<dataBag>().Id;
+        CarouselGroup t = PackageManager.CarouselGroups[int.Parse(id)];
+        print(t.DisplayName);
+        LevelManager.SelectedCarouselGroup = t;
+
+
+        panelScript.Panels["packageChoicePanel"].Show(false);
+    }
+
+    #endregion
+}
