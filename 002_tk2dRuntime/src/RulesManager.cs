@@ -24,6 +24,7 @@ public class RulesManager
 	public static ErrorCategory ErrorCategory;
 	public static int ErrorIndex;
 	public static int ErrorTileKind;
+	public const int BLANK_KEY = 0, CIRCLE_KEY = 1, TRIANGLE_KEY = 2, SQUARE_KEY = 3, DIAMOND_KEY = 4, HYPER_KEY = 5;
 	#endregion
 	
 	#region init

@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using UnityEngine;
-using Util;
 
 public static class Settings
 {

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-public class Util {
+public static class Util {
 
 	public static void ShowFatalErrorDialog(string message, bool requireExit) {
 		Debug.LogError("fatal error: " + message);
@@ -67,7 +67,7 @@ public class Util {
 	}
 	
 
-	public static void DestroyChildren(Transform transform){
+	public static void DestroyChildren(this Transform transform){
 		int childCount = transform.childCount;
 		
 		for (int i = childCount - 1; i >= 0; i--){
@@ -76,20 +76,20 @@ public class Util {
 		}
 	}
 	
-	public static void UpdateText(Transform t, string textString){
+	public static void UpdateText(this Transform t, string textString){
 		tk2dTextMesh textMesh = t.GetComponent<tk2dTextMesh>();
 		UpdateText(textMesh, textString);	
 	}
 
 	
-	public static string TimeStringFromTimeSpan(TimeSpan ts, string zeroString = "-")
+	public static string TimeStringFromTimeSpan(this TimeSpan ts, string zeroString = "-")
 	{
 		return ts.TotalSeconds == 0 ? zeroString : ts.TotalHours >= 1 ?
 			String.Format("{0:00}:{1:00}:{2:00}", Mathf.FloorToInt((float)ts.TotalHours), ts.Minutes, ts.Seconds) :
 			String.Format("{0:00}:{1:00}", ts.Minutes, ts.Seconds);
 	}
 	
-	public static void UpdateText(tk2dTextMesh textMesh, string textString){
+	public static void UpdateText(this tk2dTextMesh textMesh, string textString){
 		textMesh.text = textString;
 		textMesh.Commit();
 	}
@@ -115,7 +115,7 @@ public class Util {
 		UpdateTextColor( textTrans.GetComponent<tk2dTextMesh>(), color );
 	}
 	
-	public static void UpdateTextColor(tk2dTextMesh textMesh, Color color){
+	public static void UpdateTextColor(this tk2dTextMesh textMesh, Color color){
 		textMesh.color = color;
 		textMesh.Commit();
 	}

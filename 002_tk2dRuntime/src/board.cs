@@ -247,7 +247,7 @@ public class board : MonoBehaviourEx {
 		timeLastMessageWasShown = Time.time;
 
 		
-		BoardUtil.SetupBoardObjects(transform, tiles, UpdateGrid, boardDim, delay: 2f);
+		BoardUtil.SetupBoardObjects(transform, tiles, UpdateGrid, boardDim, showGlass: true);
 		SetupLegend();
 		
 		Util.UpdateText(difficultyLabel, LevelManager.GetDifficultyDisplayString(LevelManager.Current.Difficulty), ThemeManager.GetColors(ThemeItem.BoardText));
@@ -347,7 +347,7 @@ public class board : MonoBehaviourEx {
 		lastStackPushTime = Time.time;
 		lastIndexPutOnUndoStack = index;
 		
-		RulesManager.UpdateTallies(index, kind);
+		RulesManager.UpdateTallies(index, kind, true);
 		LevelManager.Current.CurrentBoard[index] = kind;
 		
 		// Clearing a tile validates at once because removing a shape can only clear errors.
@@ -440,7 +440,7 @@ public class board : MonoBehaviourEx {
 		});
 	}
 
-	public void RefreshLinks(int index) {
+	public void RefreshLinks(int index = -1) {
 
 		// An index of -1 refreshes the links on every box. Otherwise only the box holding that
 		// tile is refreshed.

@@ -127,7 +127,7 @@ public class panelScript : MonoBehaviourEx
     /// When skipStackSave is true the current panel is not pushed, as when going back or jumping to
     /// a root screen. When isBackAction is true the slide direction is reversed.
     /// </summary>
-    public void Show(bool skipStackSave = false, bool isBackAction = false)
+    public void Show(bool skipStackSave = false, bool isBackAction = false, bool playSound = true)
     {
         if (isTransitioning)
             return;
@@ -139,16 +139,16 @@ public class panelScript : MonoBehaviourEx
             panelStack.Push(currentPanel);
 
         gameObject.SetActive(true);
-        coDoTransition(isBackAction);
+        coDoTransition(isBackAction, playSound);
     }
 
     /// <summary>
     /// Runs synchronously despite its name. Notifies both panels, slides the old one out at twice
     /// the speed, and slides this one in over 0.4 s.
     /// </summary>
-    private void coDoTransition(bool isBackAction)
+    private void coDoTransition(bool isBackAction, bool playSound)
     {
-        if (name != "splashPanel")
+        if (playSound && name != "splashPanel")
             AudioManager.inst.PlayAudio("wooshClip");
         float timeElapsed = 0.4f;
         SendMessage("OnBeforeShow", SendMessageOptions.DontRequireReceiver);

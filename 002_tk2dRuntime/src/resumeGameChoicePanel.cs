@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Util;
 
 public class resumeGameChoicePanel : MonoBehaviourEx
 {
@@ -27,7 +26,7 @@ public class resumeGameChoicePanel : MonoBehaviourEx
 		float yPos = -300f;
 		float offset = -500f;
 
-		Util.Util.DestroyChildren(slidingPanel);
+		Util.DestroyChildren(slidingPanel);
 
 		foreach (string id in LevelManager.inProgressPuzzleIds)
 		{
@@ -35,18 +34,18 @@ public class resumeGameChoicePanel : MonoBehaviourEx
 			string savedDateTime = PlayerSafePrefs.GetCustomString("progress_dt_" + id);
 
 			DateTime savedDate = DateTime.FromBinary(Int64.Parse(savedDateTime));
-			Util.Util.UpdateText(go.transform.FindChild("day"), GetDateLabel(savedDate), ThemeManager.GetColors(ThemeItem.MenuHeaderText));
-			Util.Util.UpdateText(go.transform.FindChild("datetime"), savedDate.ToString("g"), ThemeManager.GetColors(ThemeItem.MenuHeaderText));
+			Util.UpdateText(go.transform.FindChild("day"), GetDateLabel(savedDate), ThemeManager.GetColors(ThemeItem.MenuHeaderText));
+			Util.UpdateText(go.transform.FindChild("datetime"), savedDate.ToString("g"), ThemeManager.GetColors(ThemeItem.MenuHeaderText));
 			go.transform.FindChild("background").GetComponent<tk2dSprite>().color = ThemeManager.GetColors(ThemeItem.MenuButton);
 			go.transform.FindChild("legendBg").GetComponent<tk2dSprite>().color = ThemeManager.GetColors(ThemeItem.MenuLegendBackground);
 
 			BoardType boardType = (BoardType)PlayerSafePrefs.GetCustomInt("progress_boardtype_" + id);
-			Util.Util.UpdateText(go.transform.FindChild("title"), LevelManager.GetBoardTypeDisplayString(boardType), ThemeManager.GetColors(ThemeItem.MenuButtonText));
+			Util.UpdateText(go.transform.FindChild("title"), LevelManager.GetBoardTypeDisplayString(boardType), ThemeManager.GetColors(ThemeItem.MenuButtonText));
 
 			Difficulty difficulty = (Difficulty)PlayerSafePrefs.GetCustomInt("progress_difficulty_" + id);
-			Util.Util.UpdateText(go.transform.FindChild("difficulty"), LevelManager.GetDifficultyDisplayString(difficulty));
+			Util.UpdateText(go.transform.FindChild("difficulty"), LevelManager.GetDifficultyDisplayString(difficulty));
 
-			Util.Util.UpdateText(go.transform.FindChild("percentage"), GetPercentageComplete(PlayerSafePrefs.GetCustomString("progress_" + id)));
+			Util.UpdateText(go.transform.FindChild("percentage"), GetPercentageComplete(PlayerSafePrefs.GetCustomString("progress_" + id)));
 
 			string savedLegend = PlayerSafePrefs.GetCustomString("progress_legend_" + id);
 			if (!string.IsNullOrEmpty(savedLegend))

@@ -16,7 +16,7 @@ public class resumeOrNewMenuPanel : MonoBehaviour
 		backButton.inst.Show();
 		headerScript.inst.SetTitle("PLAY");
 		string gamesInProgress = string.Format("{0} PUZZLE{1} IN PROGRESS", LevelManager.inProgressPuzzleIds.Count, (LevelManager.inProgressPuzzleIds.Count == 1 ? string.Empty : "S"));
-		Util.Util.UpdateText(inflightGameDetails, gamesInProgress);
+		Util.UpdateText(inflightGameDetails, gamesInProgress);
 	}
 
 	void ResumeGameHandler()

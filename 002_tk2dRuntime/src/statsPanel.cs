@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Util;
 
 public class statsPanel : MonoBehaviour
 {
@@ -25,7 +24,7 @@ public class statsPanel : MonoBehaviour
 	{
 		float yPos = -300f;
 		float offset = -1000f;		
-		Util.Util.DestroyChildren(slidingPanel);
+		Util.DestroyChildren(slidingPanel);
 
 		foreach (CarouselGroup cg in PackageManager.CarouselGroups)
 		{

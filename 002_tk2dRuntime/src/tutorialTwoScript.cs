@@ -306,8 +306,7 @@ public class tutorialTwoScript : MonoBehaviour
 		}
 		RulesManager.InitRulesSet(BoardType.square3x2, GameMode.standard);
 		
-		BoardUtil.SetupBoardObjects(boardContainer.FindChild("board"), tiles, TileSetCallback,
-		                            boardWidth: 1000, scale: 1.0f, useBackgroundTile: false);
+		BoardUtil.SetupBoardObjects(boardContainer.FindChild("board"), tiles, TileSetCallback, 1000);
 		// All cells start locked; only cells cleared by the steps become editable.
 		foreach(var t in tiles){t.ReadOnly = true;}
 		var legend = boardContainer.FindChild("legend/legend").GetComponent<legend>();
