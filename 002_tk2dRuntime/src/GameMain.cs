@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The program's start: Unity builds the scene from its scene file; here the objects are made in code,
 /// with the game's scripts on them, and the console player runs them. The camera sees 1536x2048 world
-/// units centred on the origin; panels sit at the centre anchor, their children inside that view.
+/// units from its position at the lower-left corner; panels sit at the centre anchor, their children inside
+/// that view.
 /// </summary>
 public static class GameMain
 {
@@ -17,7 +18,7 @@ public static class GameMain
 		GameObject cam = Root("tk2dCamera", typeof(Camera), typeof(tk2dCamera));
 		cam.transform.localPosition = new Vector3(0, 0, -10);
 		GameObject anchor = Make(cam, "CenterAnchor", 0, 0);
-		anchor.transform.localPosition = new Vector3(0, 0, 10);
+		anchor.transform.localPosition = new Vector3(768, 1024, 10);
 		Make(anchor, "_background", 0, 0, typeof(tk2dTiledSprite));
 		Make(Make(anchor, "ad", 0, -960), "text", 0, 0, Text);
 

@@ -96,6 +96,9 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f, depth;
+		// Host side, for 2D Toolkit's projection: the camera's position is seen at the screen's lower-left
+		// corner instead of at the centre of its pixelRect.
+		public bool originAtScreenCorner;
 		public Color backgroundColor { get; set; }
 		Rect? rect;
 
@@ -117,18 +120,23 @@ namespace UnityEngine
 
 		float UnitsPerPixel { get { return 2f * orthographicSize / pixelRect.height; } }
 
+		Vector2 Anchor
+		{
+			get { Rect r = pixelRect; return originAtScreenCorner ? new Vector2(0f, 0f) : new Vector2(r.x + r.width / 2f, r.y + r.height / 2f); }
+		}
+
 		public Vector3 ScreenToWorldPoint(Vector3 position)
 		{
-			Rect r = pixelRect;
+			Vector2 a = Anchor;
 			Vector3 c = transform.position;
-			return new Vector3(c.x + (position.x - r.x - r.width / 2f) * UnitsPerPixel, c.y + (position.y - r.y - r.height / 2f) * UnitsPerPixel, c.z + position.z);
+			return new Vector3(c.x + (position.x - a.x) * UnitsPerPixel, c.y + (position.y - a.y) * UnitsPerPixel, c.z + position.z);
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
-			Rect r = pixelRect;
+			Vector2 a = Anchor;
 			Vector3 c = transform.position;
-			return new Vector3((position.x - c.x) / UnitsPerPixel + r.x + r.width / 2f, (position.y - c.y) / UnitsPerPixel + r.y + r.height / 2f, position.z - c.z);
+			return new Vector3((position.x - c.x) / UnitsPerPixel + a.x, (position.y - c.y) / UnitsPerPixel + a.y, position.z - c.z);
 		}
 
 		// Along +z from the camera's plane.

@@ -1,5 +1,7 @@
-// Stands in for 2D Toolkit's tk2dCamera (1.x): drives the Camera on its object from a native
-// 1536x2048 resolution, zoomScale and viewportRegion, every frame.
+// Stands in for 2D Toolkit's tk2dCamera (1.x): drives the Camera on its object every frame. Its projection
+// puts the camera's position at the screen's lower-left corner, one native unit (of 1536x2048) per
+// ScaledResolution/Screen pixels, divided by zoomScale; viewportRegion (native units, scaled by zoomScale)
+// becomes the camera's pixelRect.
 using UnityEngine;
 
 public class tk2dCamera : MonoBehaviour
@@ -27,8 +29,10 @@ public class tk2dCamera : MonoBehaviour
 
 	void Apply()
 	{
-		camera.orthographicSize = ScaledResolution.y / 2f / zoomScale;
+		float pixelsPerUnit = Screen.height / ScaledResolution.y * zoomScale;
+		camera.originAtScreenCorner = true;
 		if (viewportRegion.z > 0f && viewportRegion.w > 0f)
-			camera.pixelRect = new Rect(viewportRegion.x, viewportRegion.y, viewportRegion.z, viewportRegion.w);
+			camera.pixelRect = new Rect(viewportRegion.x * pixelsPerUnit, viewportRegion.y * pixelsPerUnit, viewportRegion.z * pixelsPerUnit, viewportRegion.w * pixelsPerUnit);
+		camera.orthographicSize = camera.pixelRect.height / pixelsPerUnit / 2f;
 	}
 }
