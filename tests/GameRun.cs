@@ -13,6 +13,8 @@ public static class GameRun
 		};
 		start.Environment["UNITY_DATA_PATH"] = dataPath;
 		start.Environment.Remove("UNITY_RESOURCES");
+		// No run reaches outside this machine: the game's hosts go to a closed local port unless a run says otherwise.
+		start.Environment["http_proxy"] = "http://127.0.0.1:1";
 		foreach (var (name, value) in env)
 			start.Environment[name] = value;
 		using Process p = Process.Start(start);

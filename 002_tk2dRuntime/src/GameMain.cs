@@ -78,8 +78,11 @@ public static class GameMain
 		GameObject boardList = Panel(anchor, "puzzleTypeChoicePanel2", typeof(puzzleTypeChoicePanel2));
 		Scroller(boardList);
 
-		// packageChoicePanel: its script and the children it looks up come with its own issue.
-		Panel(anchor, "packageChoicePanel");
+		// Carousel.Initialize puts the carousel at the panel's centre; its items are 400 apart.
+		GameObject packs = Panel(anchor, "packageChoicePanel", typeof(packageChoicePanel));
+		Make(packs, "gems", 0, 550, Text);
+		Make(packs, "carousel", 0, 0, typeof(Carousel));
+		Make(packs, "packInfo", 0, -400, Text);
 
 		GameObject puzzles = Panel(anchor, "puzzleChoicePanel", typeof(puzzleChoicePanel));
 		Make(puzzles, "selectPuzzleLabel", 0, 650, Text);

@@ -33,7 +33,7 @@ public class packageChoicePanel : MonoBehaviour
 		CarouselGroup group = LevelManager.SelectedCarouselGroup;
 		headerScript.inst.SetTitle("SELECT PACK");
 		headerScript.inst.SetupLegend(group.DisplayName);
-		Util.UpdateText(gems, string.Format("{0} GEMS", Settings.PackageCredits));
+		Util.UpdateText(gems, string.Format("{0} GEMS", Settings.PackageCredits), ThemeManager.GetColors(ThemeItem.MenuText));
 
 		Util.DestroyChildren(carousel.transform);
 		carousel.Initialize(itemDelta, new Vector3(300f, 300f, 1f), PackageSelected);
@@ -64,7 +64,7 @@ public class packageChoicePanel : MonoBehaviour
 				LevelManager.GetDifficultyDisplayString(p.Difficulty), p.CompletedCount, p.PuzzleCount);
 			if (p.IsLocked)
 				info += string.Format("\nLOCKED: {0} GEMS", p.Price);
-			Util.UpdateText(packInfo, info);
+			Util.UpdateText(packInfo, info, ThemeManager.GetColors(ThemeItem.MenuText));
 		}
 	}
 

@@ -38,6 +38,7 @@ public class puzzleTypeChoiceButton : MonoBehaviour
     private void Start()
     {
         SetupCollider();
+        SetupPackages();
     }
 
     public void FillOut()

@@ -21,6 +21,7 @@ public class settingsPanel : MonoBehaviourEx
 
 	public void RestorePurchasesHander()
 	{
+		IapManager.UnlockPackagesForPurchasedBundles();
 	}
 
 	public void ClearStatsHander() 

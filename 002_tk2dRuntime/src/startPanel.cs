@@ -46,5 +46,10 @@ public class startPanel : MonoBehaviour
 		{
 			globals.inst.BackHandler();
 		}
+		if (Input.touchCount == numDebugContacts && Time.time - timeOfLastDebugSwap > 1)
+		{
+			timeOfLastDebugSwap = Time.time;
+			debugButton.SetActive(!debugButton.activeSelf);
+		}
 	}
 }

@@ -155,7 +155,7 @@ namespace UnityEngine
 			AudioSource.shots.Clear();
 		}
 
-		// The object and its active children: components (off when disabled), sprite name and colour, texts.
+		// The object and its active children: components (off when disabled), sprite name and colour, texts, music.
 		static void Look(TextWriter o, GameObject go, int depth)
 		{
 			var line = new StringBuilder(new string(' ', depth * 2) + go.name + (go.activeInHierarchy ? "" : " (inactive)"));
@@ -171,6 +171,9 @@ namespace UnityEngine
 				tk2dTextMesh text = c as tk2dTextMesh;
 				if (text != null)
 					line.Append(" \"" + Shown(text.ShownText) + "\" " + text.color);
+				AudioSource sound = c as AudioSource;
+				if (sound != null && sound.isPlaying)
+					line.Append(" playing " + sound.clip.name);
 			}
 			o.WriteLine(line);
 			foreach (Transform child in go.transform.children)

@@ -73,6 +73,7 @@ namespace UnityEngine
 	}
 
 	// A real HTTP GET (HttpClient honours http_proxy); it completes within the frame that first looks at it.
+	// Offline (UNITY_OFFLINE) it fails at once, as on a device with no connection.
 	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
@@ -80,7 +81,12 @@ namespace UnityEngine
 		string body, fail;
 		bool finished;
 
-		public WWW(string url) { request = client.GetAsync(url); }
+		public WWW(string url)
+		{
+			request = Application.internetReachability == NetworkReachability.NotReachable
+				? System.Threading.Tasks.Task.FromException<HttpResponseMessage>(new HttpRequestException("network unreachable"))
+				: client.GetAsync(url);
+		}
 
 		public bool isDone { get { Finish(); return true; } }
 		public string text { get { Finish(); return body; } }
