@@ -58,7 +58,7 @@ public static class GameMain
 		GameObject board2 = Make(tut2, "boardContainer", 0, -100);
 		Make(board2, "board", 0, 0);
 		Make(board2, "legend/legend", 0, -620, typeof(legend));
-		Make(board2, "lockIcon", 0, 0, Sprite);
+		Make(board2, "lockIcon", 0, 0, Sprite).transform.SetAlpha(0);
 		for (int i = 0; i < 5; i++)
 			Make(tut2, "dots/dot" + i, -300 + 150 * i, -880, Sprite);
 		Make(Button(tut2, "DoneButton", 0, -880, tut2, "DoneHandler"), "text", 0, 0, Text);
@@ -104,7 +104,8 @@ public static class GameMain
 		GameObject play = Panel(anchor, "playPanel", typeof(playPanel));
 		GameObject theBoard = Make(play, "board", 0, -20, typeof(board));
 		Make(play, "glass", 0, -20, typeof(tk2dSlicedSprite));
-		Make(play, "lockIcon", 0, 0, Sprite);
+		// Unseen until a tap on a given tile flashes it.
+		Make(play, "lockIcon", 0, 0, Sprite).transform.SetAlpha(0);
 		Make(play, "boxZoom", 0, 0, typeof(boxZoom));
 		Make(play, "zoomBoxRect", 0, 0, typeof(tk2dSlicedSprite), typeof(validationRect));
 		Make(play, "headerSolved", 0, 0, Sprite);

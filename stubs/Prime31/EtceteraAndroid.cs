@@ -15,6 +15,14 @@ public class EtceteraAndroid
 		return view;
 	}
 
+	// The device's back key closes an open view (a text prompt is cancelled); true when one was open.
+	public static bool CloseView()
+	{
+		bool open = view != null;
+		Open(null, false);
+		return open;
+	}
+
 	public static void AnswerPrompt(string text)
 	{
 		if (!prompting)

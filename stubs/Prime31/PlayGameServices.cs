@@ -92,6 +92,14 @@ public class PlayGameServices
 		return view;
 	}
 
+	// The device's back key closes an open view; true when one was open.
+	public static bool CloseView()
+	{
+		bool open = view != null;
+		view = null;
+		return open;
+	}
+
 	public static void enableDebugLog(bool shouldEnable)
 	{
 		debugLog = shouldEnable;

@@ -63,7 +63,10 @@ namespace UnityEngine
 					Finger(points[points.Length - 1], false);
 					break;
 				case "key":
-					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest));
+					KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), rest);
+					// Android's back key closes an open native view before the game sees it.
+					if (key != KeyCode.Escape || !(EtceteraAndroid.CloseView() | PlayGameServices.CloseView()))
+						Input.PressKey(key);
 					PlayerLoop.Frame();
 					PlayerLoop.Frame();
 					break;
