@@ -1,15 +1,15 @@
 using System.Text.RegularExpressions;
 using Xunit;
+using static GameRun;
 
 // The pack carousel, reached from the start: a free pack plays, a locked one opens for its gems, too few gems
 // are refused. A new player skips tutorial one (key X, which counts as a completed game) and plays again.
 public class PackageChoiceTests
 {
-	const string A = "tk2dCamera/CenterAnchor/";
-	const string ToBoardList = "wait 4\ntap " + A + "startPanel/menuItems/1-play\nwait 1\nkey X\nwait 1\ntap " + A + "startPanel/menuItems/1-play\nwait 1\n";
+	static readonly string ToBoardList = Boot + Tap("startPanel/menuItems/1-play");
 	// The carousel's second item (tapped, it scrolls to the centre) and its centred item (tapped, it is chosen).
 	const string Next = "tap 584 512\nwait 1\n", Pick = "tap 384 512\nwait 1\n";
-	const string Yes = "tap " + A + "confirmationPanel/1-yes\nwait 1\n", Back = "tap " + A + "backButton\nwait 1\n";
+	static readonly string Yes = Tap("confirmationPanel/1-yes"), Back = Tap("backButton");
 
 	// The board list's rows by screen point: 6x6, 8x8, 9x9, 12x12.
 	static string Board(int row)
@@ -19,7 +19,7 @@ public class PackageChoiceTests
 
 	static string[] Screens(string commands)
 	{
-		string output = GameRun.Play(GameRun.NewDataFolder(), ToBoardList + commands);
+		string output = Play(NewDataFolder(), ToBoardList + commands);
 		return Regex.Split(output, @"(?m)^(?=\w+Panel2?$)").Skip(1).ToArray();
 	}
 
@@ -32,11 +32,8 @@ public class PackageChoiceTests
 	[Fact]
 	public void AFreePackOpensItsPuzzleGridAndAPuzzlePlays()
 	{
-		string solve = "";
-		foreach ((int tile, int taps) in new[] { (7, 3), (12, 3), (26, 2), (62, 3) })
-			solve += string.Concat(Enumerable.Repeat("tap " + A + "playPanel/board/tile" + tile + "\n", taps));
-		string[] s = Screens(Board(1) + "screen\n" + Pick + "screen\ntap " + A + "puzzleChoicePanel/go\nwait 1\ntap " + A +
-			"dragHelpPanel/play\nwait 1\n" + solve + "wait 5\nscreen\n");
+		string[] s = Screens(Board(1) + "screen\n" + Pick + "screen\n" + Tap("puzzleChoicePanel/go") + Tap("dragHelpPanel/play")
+			+ Solve("sq8a", "18001") + "wait 5\nscreen\n");
 		Shows(s[0], "packageChoicePanel", "title: SELECT PACK", "legendTitle: 8 x 8", "gems: 9 GEMS", @"packInfo: First Steps\nEASY\n0 OF 3 COMPLETED");
 		Shows(s[1], "puzzleChoicePanel", "puzzleNumber: #1 of 3");
 		Shows(s[2], "gameOverPanel", "title: SOLVED!", @"statsData: #1 of 3\nEASY");

@@ -2,17 +2,17 @@ using System.Collections;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using Xunit;
+using static GameRun;
 
 // Boot, first play, playing, solving and pausing, each driven through the program's screens. Later boards start
 // from a legacy save (the format the game migrates at boot) holding puzzle 17003, the second of sq6a, in progress.
 public class PlayTests
 {
-	const string A = "tk2dCamera/CenterAnchor/", P = A + "playPanel/", B = P + "board/tile";
+	const string P = Root + "playPanel/", B = P + "board/tile";
 	const string S17003 = "332213312233333122221333133322223331", Blanks17003 = "0,1,2,3,4,5,7,12,14,19,23,25,26,28,29,34";
-	const string S17004 = "221333333221332312312332133223223133", Blanks17004 = "1,3,4,7,9,12,13,14,15,19,22,23,24,25,27,32,33,35";
-	const string Resume = "wait 4\ntap " + A + "startPanel/menuItems/1-play\nwait 1\ntap " + A + "resumeOrNewMenuPanel/menuItems/1-resume\nwait 1\n" +
-		"tap " + A + "resumeGameChoicePanel/ScrollPanel/slidingPanel/resumeGameLBItem(Clone)\nwait 1\n";
-	readonly string dir = GameRun.NewDataFolder();
+	static readonly string Resume = "wait 4\n" + Tap("startPanel/menuItems/1-play") + Tap("resumeOrNewMenuPanel/menuItems/1-resume")
+		+ Tap("resumeGameChoicePanel/ScrollPanel/slidingPanel/resumeGameLBItem(Clone)");
+	readonly string dir = NewDataFolder();
 
 	void Save(params (string key, object value)[] entries)
 	{
@@ -44,22 +44,6 @@ public class PlayTests
 		return string.Concat(Enumerable.Repeat($"tap {B}{tile}\n", 4 - kind));
 	}
 
-	static string Fill(string solution, string tiles)
-	{
-		return string.Concat(tiles.Split(',').Select(int.Parse).Select(i => Set(i, solution[i] - '0')));
-	}
-
-	static void InOrder(string output, params string[] parts)
-	{
-		int at = 0;
-		foreach (string part in parts)
-		{
-			int i = output.IndexOf(part, at, StringComparison.Ordinal);
-			Assert.True(i >= 0, $"not found after {at}: {part}\n{output}");
-			at = i + part.Length;
-		}
-	}
-
 	// The play timer's readings (seconds) on each screen, in order.
 	static int[] Timer(string output)
 	{
@@ -71,22 +55,16 @@ public class PlayTests
 	public void BootShowsTheSplashForThreeSecondsThenStartsWithTheMigratedSaveAndItsTheme()
 	{
 		Save(("themeName", "dark"));
-		string output = GameRun.Play(dir, $"wait 2.5\nscreen\nlook {A}splashPanel/logo\nlook {A}_background\nwait 1.5\nscreen\n");
+		string output = Play(dir, $"wait 2.5\nscreen\nlook {Root}splashPanel/logo\nlook {Root}_background\nwait 1.5\nscreen\n");
 		InOrder(output, "splashPanel\n", "logo | tk2dSprite  RGBA(0.922, 0.922, 0.922", "_background | tk2dTiledSprite  RGBA(0.569, 0.569, 0.569",
-			"startPanel\n", $"[{A}startPanel/menuItems/1-play]");
+			"startPanel\n", $"[{Root}startPanel/menuItems/1-play]");
 	}
 
 	[Fact]
 	public void ANewPlayerGoesThroughBothTutorialsAndTheFirstPuzzleToTheBoardList()
 	{
-		string one = A + "tutorialOnePanel/", two = "tap " + A + "tutorialTwoPanel/boardContainer/board/tile";
-		string output = GameRun.Play(dir, $"wait 4\ntap {A}startPanel/menuItems/1-play\nwait 1\nscreen\n" +
-			$"tap {one}zoomable/tile0\ntap {one}zoomable/tile1\ntap {one}zoomable/tile1\n" +
-			$"tap {one}zoomable/tile2\ntap {one}zoomable/tile2\ntap {one}zoomable/tile2\nwait 1\nscreen\ntap {one}nextButton\nwait 4\nscreen\n" +
-			$"{two}5\nwait 2\n{two}6\n{two}6\n{two}6\nwait 2\n{two}10\n{two}10\nwait 3\n{two}25\n{two}26\n{two}26\nwait 2\n" +
-			$"{two}21\n{two}21\n{two}17\nwait 3\nscreen\ntap {A}tutorialTwoPanel/DoneButton\nwait 2\nscreen\n" +
-			Fill("322331331322122333333122233213213233", "6,15,28,35") + $"wait 4\nscreen\ntap {A}tutorialThreePanel/DoneButton\nwait 1\nscreen\n");
-		InOrder(output, "tutorialOnePanel\n", "TUTORIAL", "tutorialOnePanel\n", $"[{one}nextButton]", "tutorialTwoPanel\n", "RULE 1:",
+		string output = Play(dir, To17002("screen\n") + Solve("sq6a", "17002") + "wait 4\nscreen\n" + Tap("tutorialThreePanel/DoneButton") + "screen\n");
+		InOrder(output, "tutorialOnePanel\n", "TUTORIAL", "tutorialOnePanel\n", $"[{Root}tutorialOnePanel/nextButton]", "tutorialTwoPanel\n", "RULE 1:",
 			"tutorialTwoPanel\n", "EVERY PUZZLE HAS ONE SOLUTION", "DoneButton/text: PLAY", "playPanel\n", "hintText: This column has 1 open space, what is it?",
 			"puzzleNumber: #1 OF 3", "tutorialThreePanel\n", "puzzleTypeChoicePanel2\n", "title: SELECT BOARD", "name: 6 x 6");
 	}
@@ -95,14 +73,13 @@ public class PlayTests
 	public void TilesCycleLockPaintZoomUndoAndWrongOnesShowAfterTheDelayUnlessErrorsAreHidden()
 	{
 		InProgress(Blanks17003);
-		string output = GameRun.Play(dir, Resume + $"screen\nlook {P}lockIcon\ntap {B}0\nlook {B}0\ntap {B}0\nlook {B}0\nlook {P}header\nwait 1.5\nlook {P}header\n" +
+		string output = Play(dir, Resume + $"screen\nlook {P}lockIcon\ntap {B}0\nlook {B}0\ntap {B}0\nlook {B}0\nlook {P}header\nwait 1.5\nlook {P}header\n" +
 			$"tap {B}6\nwait 0.2\nlook {B}6\nlook {P}lockIcon\ndrag {B}6 {B}12 {B}13 {B}14\nlook {B}12\nlook {B}14\n" +
 			$"hold {B}25 1\nlook zoomCamera\ntap {B}25\nlook {B}25\ntap {P}undoButton\nlook {B}25\nlook zoomCamera\nwait 1.5\nscreen\n" +
-			$"tap {P}menuButton\nwait 10\ntap {A}pausePanel/menuItems/2-resume\nwait 0.5\nscreen\n" +
-			$"tap {P}menuButton\nwait 1\ntap {A}pausePanel/menuItems/5-quit\nwait 1\ntap {A}startPanel/menuItems/3-settings\nwait 1\n" +
-			$"tap {A}settingsPanel/1-preferences\nwait 1\ntap {A}preferencesPanel/6-ToggleValidation\nwait 1\nkey Escape\nwait 1\nkey Escape\nwait 1\n" +
-			Resume.Substring(7) + $"look {B}14\n" + Fill(S17003, "1,2,3,4,5,7,19,23,25,26,28,29") + $"wait 1.5\nlook {P}header\n" +
-			Fill(S17003, "34") + "wait 1.5\nscreen\n");
+			Tap("playPanel/menuButton", "10") + Tap("pausePanel/menuItems/2-resume", "0.5") + "screen\n" + Tap("playPanel/menuButton")
+			+ Tap("pausePanel/menuItems/5-quit") + Tap("startPanel/menuItems/3-settings") + Tap("settingsPanel/1-preferences")
+			+ Tap("preferencesPanel/6-ToggleValidation") + "key Escape\nwait 1\nkey Escape\nwait 1\n" + Resume.Substring(7) + $"look {B}14\n"
+			+ Solve("sq6a", "17003", "1,2,3,4,5,7,19,23,25,26,28,29") + $"wait 1.5\nlook {P}header\n" + Solve("sq6a", "17003", "34") + "wait 1.5\nscreen\n");
 		InOrder(output, "playPanel\n", "lockIcon | tk2dSprite  RGBA(1.000, 1.000, 1.000, 0.000)", "tile0 |", "overlay | tk2dSprite square ", "tile0 |", "overlay | tk2dSprite triangle ",
 			"tile6 |", "overlay | tk2dSprite square_noshadow", "lockIcon | tk2dSprite  RGBA(1.000, 1.000, 1.000, 0.7", "tile12 |", "overlay | tk2dSprite square ",
 			"tile14 |", "overlay | tk2dSprite square ", "zoomCamera | Camera", "tile25 |", "overlay | tk2dSprite square ",
@@ -121,13 +98,12 @@ public class PlayTests
 	public void ASolvedBoardShowsItsBadgeAwardsAndResultsAndEveryWayOnFromThere()
 	{
 		InProgress("34", ("progress_elapsed_17003", 100), ("completed_17003", 50), ("A_MinutesPlayed", 60));
-		string over = "wait 3\nscreen\ntap " + A + "gameOverPanel/";
-		string output = GameRun.Play(dir, Resume + Set(34, 3) + $"wait 0.5\nlook {P}headerSolved\nwait 3\nscreen\ntap {A}awardsDetailPanel/2-no\nwait 2\n" +
-			$"screen\ntap {A}gameOverPanel/2-reset\nwait 1\nscreen\n{Fill(S17003, Blanks17003)}{over}1-next\nwait 1\nscreen\n" +
-			$"{Fill(S17004, Blanks17004)}wait 3\nscreen\nkey Escape\nwait 1\nscreen\ntap {A}puzzleChoicePanel/grid/tile_2\ntap {A}puzzleChoicePanel/grid/tile_2\n" +
-			$"wait 1\nscreen\n{Fill(S17004, Blanks17004)}{over}3-mainMenu\nwait 1\nscreen\n");
+		string over = "wait 3\nscreen\n", tile = $"tap {Root}puzzleChoicePanel/grid/tile_2\n", next = Solve("sq6a", "17004") + over;
+		string output = Play(dir, Resume + Set(34, 3) + $"wait 0.5\nlook {P}headerSolved\nwait 3\nscreen\n" + Tap("awardsDetailPanel/2-no", "2")
+			+ "screen\n" + Tap("gameOverPanel/2-reset") + "screen\n" + Solve("sq6a", "17003") + over + Tap("gameOverPanel/1-next") + "screen\n"
+			+ next + "key Escape\nwait 1\nscreen\n" + tile + tile + "wait 1\nscreen\n" + next + Tap("gameOverPanel/3-mainMenu") + "screen\n");
 		InOrder(output, "headerSolved | tk2dSprite", "awardsDetailPanel\n", "YOU EARNED 1 GEM:", "gameOverPanel\n", "title: SOLVED!",
-			"statsData: #2 of 3\\nVERY EASY\\n01:4", "\\n00:50\\n", "[" + A + "gameOverPanel/1-next]", "playPanel\n", "puzzleNumber: #2 OF 3",
+			"statsData: #2 of 3\\nVERY EASY\\n01:4", "\\n00:50\\n", "[" + Root + "gameOverPanel/1-next]", "playPanel\n", "puzzleNumber: #2 OF 3",
 			"gameOverPanel\n", "statsData: #2 of 3\\nVERY EASY\\n01:4", "\\n00:50\\n", "playPanel\n", "puzzleNumber: #3 OF 3",
 			"gameOverPanel\n", "statsData: #3 of 3", "puzzleChoicePanel\n", "playPanel\n", "puzzleNumber: #3 OF 3", "startPanel\n");
 	}
@@ -136,12 +112,12 @@ public class PlayTests
 	public void PauseResumesGivesFiveHintsResetsOnlyWhenConfirmedRollsBackMistakesAndQuits()
 	{
 		InProgress(Blanks17003);
-		string pause = $"tap {P}menuButton\nwait 1\n", item = "tap " + A + "pausePanel/menuItems/";
-		string output = GameRun.Play(dir, Resume + pause + $"screen\n{item}2-resume\nwait 1\nscreen\n" +
-			string.Concat(Enumerable.Repeat($"{pause}{item}1-hint\nwait 1.5\n", 5)) + $"look {P}board\n{pause}look {A}pausePanel/menuItems\n" +
-			$"{item}3-reset\nwait 1\nscreen\ntap {A}confirmationPanel/2-no\nwait 1\nscreen\n{item}3-reset\nwait 1\ntap {A}confirmationPanel/1-yes\nwait 1\n" +
-			$"look {P}board\n{Set(0, 3)}wait 1.5\n{Set(1, 1)}wait 1.5\n{pause}{item}4-rollback\nwait 1\nlook {B}0\nlook {B}1\n{pause}{item}5-quit\nwait 1\nscreen\n");
-		InOrder(output, "pausePanel\n", "title: PAUSE", $"[{A}pausePanel/menuItems/1-hint]", "playPanel\n", "menuItems\n  2-resume",
+		string pause = Tap("playPanel/menuButton"), item = "pausePanel/menuItems/", reset = Tap(item + "3-reset");
+		string output = Play(dir, Resume + pause + "screen\n" + Tap(item + "2-resume") + "screen\n"
+			+ string.Concat(Enumerable.Repeat(pause + Tap(item + "1-hint", "1.5"), 5)) + $"look {P}board\n{pause}look {Root}pausePanel/menuItems\n"
+			+ reset + "screen\n" + Tap("confirmationPanel/2-no") + "screen\n" + reset + Tap("confirmationPanel/1-yes")
+			+ $"look {P}board\n{Set(0, 3)}wait 1.5\n{Set(1, 1)}wait 1.5\n{pause}" + Tap(item + "4-rollback") + $"look {B}0\nlook {B}1\n{pause}" + Tap(item + "5-quit") + "screen\n");
+		InOrder(output, "pausePanel\n", "title: PAUSE", $"[{Root}pausePanel/menuItems/1-hint]", "playPanel\n", "menuItems\n  2-resume",
 			"confirmationPanel\n", "title: RESET PUZZLE", "text: ARE YOU SURE?", "pausePanel\n", "tile0 |", "overlay | tk2dSprite square ",
 			"tile1 |", "overlay | tk2dSprite empty", "startPanel\n");
 		string[] boards = output.Split("board | board");

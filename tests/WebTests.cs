@@ -1,14 +1,14 @@
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using Xunit;
+using static GameRun;
 
 // The game's web hosts (manifest, puzzle-time reports, help pages), served by stubs/WebServer on loopback
 // and reached through http_proxy (GameRun points it at a closed port otherwise).
 public class WebTests
 {
-	const string C = "tk2dCamera/CenterAnchor/";
 	static readonly (string, string)[] Offline = { ("UNITY_OFFLINE", "1") };
-	readonly string root = Directory.CreateTempSubdirectory("web-").FullName, data = GameRun.NewDataFolder();
+	readonly string root = Directory.CreateTempSubdirectory("web-").FullName, data = NewDataFolder();
 
 	// Serves a manifest holding the settings for one game run.
 	string PlayServed(string settings, string commands)
@@ -22,7 +22,7 @@ public class WebTests
 		using Process server = Process.Start(start);
 		try
 		{
-			return GameRun.Play(data, commands, ("http_proxy", "http://127.0.0.1:" + server.StandardOutput.ReadLine()));
+			return Play(data, commands, ("http_proxy", "http://127.0.0.1:" + server.StandardOutput.ReadLine()));
 		}
 		finally
 		{
@@ -36,26 +36,11 @@ public class WebTests
 		return $"<setting key=\"{key}\" val=\"{val}\" type=\"{type}\" />";
 	}
 
-	// Taps the objects prefix+name for each name, "wN" waits N seconds.
-	static string Taps(string prefix, string names)
-	{
-		return string.Concat(names.Split(' ').Select(n => n[0] == 'w' ? "wait " + n[1..] + "\n" : "tap " + prefix + n + "\n"));
-	}
-
-	// A new player's way to puzzle 17002: both tutorials done as shown.
-	static string To17002()
-	{
-		return Taps(C, "w4 startPanel/menuItems/1-play w1") + Taps(C + "tutorialOnePanel/zoomable/tile", "0 1 1 2 2 2 w1")
-			+ Taps(C + "tutorialOnePanel/", "nextButton w4")
-			+ Taps(C + "tutorialTwoPanel/boardContainer/board/tile", "5 w1.5 6 6 6 w1.5 10 10 w2 25 26 26 w1.5 21 21 17 w2.5")
-			+ Taps(C + "tutorialTwoPanel/", "DoneButton w2");
-	}
-
 	[Fact]
 	public void AServedManifestSetsTheHintsOfferedPerPuzzle()
 	{
-		string pause = Taps(C, "playPanel/menuButton w1") + "screen\n";
-		string screens = PlayServed(Setting("NumHintsPerLevel", "1"), To17002() + pause + Taps(C, "pausePanel/menuItems/1-hint w2") + pause);
+		string pause = Tap("playPanel/menuButton") + "screen\n";
+		string screens = PlayServed(Setting("NumHintsPerLevel", "1"), To17002() + pause + Tap("pausePanel/menuItems/1-hint", "2") + pause);
 		Assert.Equal(2, Regex.Matches(screens, "^pausePanel$", RegexOptions.Multiline).Count);
 		Assert.Single(Regex.Matches(screens, "menuItems/1-hint]"));
 	}
@@ -64,7 +49,7 @@ public class WebTests
 	public void OfflineBootUsesTheManifestSavedByAnEarlierRun()
 	{
 		PlayServed(Setting("SupportEmailAddress", "help@127.0.0.1", "string"), "wait 4\n");
-		string screens = GameRun.Play(data, "wait 4\nscreen\n" + Taps(C, "startPanel/menuItems/3-settings w1 settingsPanel/4-feedback w0.5") + "screen\n", Offline);
+		string screens = Play(data, "wait 4\nscreen\n" + Tap("startPanel/menuItems/3-settings") + Tap("settingsPanel/4-feedback", "0.5") + "screen\n", Offline);
 		Assert.StartsWith("startPanel\n", screens);
 		Assert.Contains("mail composer: to help@127.0.0.1,", screens);
 	}
@@ -79,7 +64,7 @@ public class WebTests
 	[Fact]
 	public void ASolveReportsItsTimeToTheScoreApp()
 	{
-		PlayServed(Setting("PuzzleTimeReportingPercentage", "100"), To17002() + Taps(C + "playPanel/board/tile", "6 15 28 28 28 35 w3"));
+		PlayServed(Setting("PuzzleTimeReportingPercentage", "100"), To17002() + Solve("sq6a", "17002") + "wait 3\n");
 		Assert.Matches(@"^www\.puzzlegames\.example/shapedoku/record_time\?package_id=sq6a&puzzle_id=17002&difficulty=0&time=[0-9.]+&random=\d{5}\n$",
 			File.ReadAllText(Path.Combine(root, "record_time.log")));
 	}
@@ -87,11 +72,11 @@ public class WebTests
 	[Fact]
 	public void TheHelpPanelOpensItsPagesOnlineAndAOneButtonNoticeOffline()
 	{
-		string faq = Taps(C, "w4 startPanel/menuItems/2-info w1 infoPanel/4-help w1 helpPanel/3-faq w1") + "screen\n";
-		string online = GameRun.Play(data, faq + Taps(C, "helpPanel/4-strategy w1") + "screen\n");
+		string faq = "wait 4\n" + Tap("startPanel/menuItems/2-info") + Tap("infoPanel/4-help") + Tap("helpPanel/3-faq") + "screen\n";
+		string online = Play(data, faq + Tap("helpPanel/4-strategy") + "screen\n");
 		Assert.Contains("web view: http://cdn.puzzlegames.example/fd/faq.html\n", online);
 		Assert.Matches(@"web view: http://cdn\.puzzlegames\.example/fd/strategy\.html\?\d{5}\n", online);
-		string offline = GameRun.Play(GameRun.NewDataFolder(), faq + Taps(C, "confirmationPanel/1-yes w1") + "screen\n", Offline);
+		string offline = Play(NewDataFolder(), faq + Tap("confirmationPanel/1-yes") + "screen\n", Offline);
 		Assert.Contains("confirmationPanel/text: Internet connection is not available.\n", offline);
 		Assert.DoesNotContain("confirmationPanel/2-no]", offline);
 		Assert.Contains("\nhelpPanel\n", offline);
