@@ -90,6 +90,7 @@ public class MenuTests
 			+ prefs + Tap("preferencesPanel/3-theme") + Tap("themeChoicePanel/1-light") + theme
 			+ settings + Tap("settingsPanel/4-feedback", "2") + "screen\n" + settings + Tap("settingsPanel/5-rate", "2") + "screen\n"
 			+ settings + Tap("settingsPanel/6-redeem") + "screen\ntype 12345\nwait 1\nscreen\n" + Tap("confirmationPanel/1-yes")
+			+ Pack(1, 0) + Tap("dragHelpPanel/play") + Solve("sq8a", "18001") + "wait 4\n" + Tap("gameOverPanel/3-mainMenu")
 			+ settings + Tap("settingsPanel/2-restorePurchases") + Tap("settingsPanel/3-eraseProgress") + "screen\n"
 			+ Tap("confirmationPanel/1-yes", "0.5") + "screen\nwait 2\nscreen\n");
 		InOrder(output, "1-music toggle/text: MUSIC ON", "2-soundfx toggle/text: SOUND FX ON", "6-ToggleValidation/text: SHOW ERRORS ON",
@@ -105,8 +106,10 @@ public class MenuTests
 		string log = File.ReadAllText(Path.Combine(dir, "stderr.log"));
 		Assert.Equal(2, Count(log, "bundle fd_51, IsPurchased: False"));
 		Assert.DoesNotContain("package unlocked", log);
-		// After the restart the player is new again.
-		InOrder(Play(dir, "wait 4\n" + Tap("startPanel/menuItems/1-play") + "screen\n"), "\ntutorialOnePanel\n");
+		// After the restart the player is new again and the puzzle solved before counts as not solved.
+		string meter = Root + "statsPanel/ScrollPanel/slidingPanel/ProgressOMeter(Clone)/";
+		InOrder(Play(dir, "wait 4\n" + Tap("startPanel/menuItems/2-info") + Tap("infoPanel/3-stats") + "screen\nkey Escape\nwait 1\nkey Escape\nwait 1\n"
+			+ Tap("startPanel/menuItems/1-play") + "screen\n"), meter + "name: 8 x 8", meter + "percentage: 0%", "\ntutorialOnePanel\n");
 	}
 
 	[Fact]

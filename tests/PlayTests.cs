@@ -79,7 +79,8 @@ public class PlayTests
 			Tap("playPanel/menuButton", "10") + Tap("pausePanel/menuItems/2-resume", "0.5") + "screen\n" + Tap("playPanel/menuButton")
 			+ Tap("pausePanel/menuItems/5-quit") + Tap("startPanel/menuItems/3-settings") + Tap("settingsPanel/1-preferences")
 			+ Tap("preferencesPanel/6-ToggleValidation") + "key Escape\nwait 1\nkey Escape\nwait 1\n" + Resume.Substring(7) + $"look {B}14\n"
-			+ Solve("sq6a", "17003", "1,2,3,4,5,7,19,23,25,26,28,29") + $"wait 1.5\nlook {P}header\n" + Solve("sq6a", "17003", "34") + "wait 1.5\nscreen\n");
+			+ Solve("sq6a", "17003", "1,2,3,4,5,7,19,23,25,26,28,29") + $"wait 1.5\nlook {P}header\n" + Solve("sq6a", "17003", "34") + "wait 1.5\nscreen\n"
+			+ Tap("playPanel/menuButton") + "screen\n");
 		InOrder(output, "playPanel\n", "lockIcon | tk2dSprite  RGBA(1.000, 1.000, 1.000, 0.000)", "tile0 |", "overlay | tk2dSprite square ", "tile0 |", "overlay | tk2dSprite triangle ",
 			"tile6 |", "overlay | tk2dSprite square_noshadow", "lockIcon | tk2dSprite  RGBA(1.000, 1.000, 1.000, 0.7", "tile12 |", "overlay | tk2dSprite square ",
 			"tile14 |", "overlay | tk2dSprite square ", "zoomCamera | Camera", "tile25 |", "overlay | tk2dSprite square ",
@@ -89,6 +90,10 @@ public class PlayTests
 		Assert.Contains("  error | tk2dTextMesh \"COLUMN HAS TOO MANY TRIANGLES\"", headers[2]);
 		Assert.DoesNotContain("  error", headers[3]);
 		Assert.Contains("header/error: errors on board", headers[3]);
+		// A full board with a wrong tile has no blank left for a hint.
+		string pause = output.Substring(output.LastIndexOf("\npausePanel\n"));
+		Assert.Contains("pausePanel/menuItems/2-resume]", pause);
+		Assert.DoesNotContain("1-hint]", pause);
 		int[] time = Timer(output);
 		Assert.InRange(time[1] - time[0], 3, 8);
 		Assert.InRange(time[2] - time[1], 0, 1);
@@ -116,10 +121,13 @@ public class PlayTests
 		string output = Play(dir, Resume + pause + "screen\n" + Tap(item + "2-resume") + "screen\n"
 			+ string.Concat(Enumerable.Repeat(pause + Tap(item + "1-hint", "1.5"), 5)) + $"look {P}board\n{pause}look {Root}pausePanel/menuItems\n"
 			+ reset + "screen\n" + Tap("confirmationPanel/2-no") + "screen\n" + reset + Tap("confirmationPanel/1-yes")
-			+ $"look {P}board\n{Set(0, 3)}wait 1.5\n{Set(1, 1)}wait 1.5\n{pause}" + Tap(item + "4-rollback") + $"look {B}0\nlook {B}1\n{pause}" + Tap(item + "5-quit") + "screen\n");
+			+ $"look {P}board\n{Set(0, 3)}wait 1.5\n{Set(1, 1)}wait 1.5\n{pause}" + Tap(item + "4-rollback") + $"look {B}0\nlook {B}1\n{pause}" + Tap(item + "5-quit") + "screen\n"
+			+ Tap("startPanel/menuItems/5-quit", "0.5") + "screen\n");
 		InOrder(output, "pausePanel\n", "title: PAUSE", $"[{Root}pausePanel/menuItems/1-hint]", "playPanel\n", "menuItems\n  2-resume",
 			"confirmationPanel\n", "title: RESET PUZZLE", "text: ARE YOU SURE?", "pausePanel\n", "tile0 |", "overlay | tk2dSprite square ",
-			"tile1 |", "overlay | tk2dSprite empty", "startPanel\n");
+			"tile1 |", "overlay | tk2dSprite empty", "startPanel\n", "quitPanel\n");
+		// The start menu's QUIT bids a farewell, as the back key does.
+		Assert.Matches(@"quitPanel/text: \S", output);
 		string[] boards = output.Split("board | board");
 		Assert.Equal(new[] { 5, 0 }, boards.Skip(1).Select(b => Regex.Matches(b.Remove(b.IndexOf("line(Clone)")), "Sprite (square|triangle|circle) ").Count));
 	}

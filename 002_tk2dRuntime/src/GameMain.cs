@@ -206,7 +206,7 @@ public static class GameMain
 		Make(back, "text", 0, 0, Text);
 		back.AddComponent<backButton>();
 		Menu(start, globalsGo, 300, "menuItems/1-play", "PlayButtonHandler", "menuItems/2-info", "StatsHandler",
-			"menuItems/3-settings", "SettingsHandler", "menuItems/4-DebugButton", "DebugHandler", "menuItems/5-quit", "QuitHandler");
+			"menuItems/3-settings", "SettingsHandler", "menuItems/4-DebugButton", "DebugHandler", "menuItems/5-quit", "BackHandler");
 
 		globalsGo.AddComponent<globals>();
 		globalsGo.AddComponent<bootScript>();

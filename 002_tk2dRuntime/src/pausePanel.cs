@@ -5,13 +5,13 @@ public class pausePanel : MonoBehaviourEx
     #region Methods
 
     /// <summary>
-    /// The hint item is shown only while hints remain for this level. The title is cleared first,
-    /// then set after 0.2 s so it changes during the slide.
+    /// The hint item is shown only while hints remain for this level and a blank tile is left. The
+    /// title is cleared first, then set after 0.2 s so it changes during the slide.
     /// </summary>
     public void OnBeforeShow()
     {
         headerScript.inst.Show();
-        transform.FindChild("menuItems/1-hint").gameObject.SetActive(Settings.HintRemainingThisLevel > 0);
+        transform.FindChild("menuItems/1-hint").gameObject.SetActive(Settings.HintRemainingThisLevel > 0 && RulesManager.GetNextHintCell() != -1);
         backButton.inst.hide();
         headerScript.inst.SetTitleInstant(string.Empty);
         ExecuteAfter(0.2f, () => headerScript.inst.SetTitle("PAUSE"));

@@ -35,6 +35,14 @@ public class settingsPanel : MonoBehaviourEx
 	{
 		SaveGame.DeleteKeysStartingWith("completed_"); // stats panel
 		SaveGame.DeleteKeysStartingWith("progress_"); // stats panel
+		foreach (Package package in PackageManager.Packages)
+		{
+			foreach (string puzzleId in package.PuzzleIds)
+			{
+				PlayerSafePrefs.DeleteCustomKey("completed_" + puzzleId); // stats panel
+				LevelManager.DeleteSavedProgress(puzzleId); // stats panel
+			}
+		}
 		LevelManager.IndexInCurrentSequence = 0; // stats panel
 		PlayerSafePrefs.DeleteKey(PrefKey.inflight_puzzles); // stats panel
 		LevelManager.inProgressPuzzleIds.Clear();  // stats panel
