@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
@@ -64,12 +65,23 @@ public class AppleIAPTests : IDisposable
 	[Fact]
 	public void OnDeviceInitReportsSupportAndItemInfoIsParsed()
 	{
-		Start("gold", "pack_129999");
+		Start("gold", "pack_129999", "eur_129999");
 		Assert.Equal(new[] { "supported True", "ready" }, events);
 		AppleIAPItem item = AppleIAPIOS.Instance().GetItemInfo("pack_129999");
 		Assert.Equal("pack_129999", item.title);
 		Assert.Equal("USD", item.currency);
 		Assert.Equal(1299.99f, AppleIAPIOS.Instance().GetItemPrice("pack_129999"));
+		// A comma decimal price (1.299,99 €), and a device region that groups with a dot.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal(new[] { 1299.99f, 1299.99f }, new[] { "eur_129999", "pack_129999" }.Select(AppleIAPIOS.Instance().GetItemPrice));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Runtime.InteropServices;
 using UnityEngine;
@@ -277,7 +278,7 @@ public class AppleIAPIOS
                     item.title = splitter[0];
                     item.description = splitter[1];
                     // float.Parse throws if no digits are left after stripping.
-                    item.price = float.Parse(priceStr);
+                    item.price = float.Parse(priceStr, CultureInfo.InvariantCulture);
                     item.currency = splitter[3];
                 }
             }
@@ -340,10 +341,18 @@ public class AppleIAPIOS
         return unixStart.AddSeconds(timestamp);   
     }
     
+    /// <summary>
+    /// Keeps the digits of a localized price, with a dot for its decimal separator: the last dot or
+    /// comma is that separator when one or two digits follow it (0,99 or 1.299,99); any other groups
+    /// digits (1,200).
+    /// </summary>
     private static string StripeNonNumbericChars(string src)
     {
-        Regex regExp = new Regex("[^.^\\d]");
-        return regExp.Replace(src, "");
+        Regex regExp = new Regex("[^.,\\d]");
+        string digits = regExp.Replace(src, "");
+        Match fraction = Regex.Match(digits, "[.,](\\d{1,2})$");
+        string whole = fraction.Success ? digits.Substring(0, fraction.Index) : digits;
+        return whole.Replace(".", "").Replace(",", "") + (fraction.Success ? "." + fraction.Groups[1].Value : "");
     }
 
     #endregion

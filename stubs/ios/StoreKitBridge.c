@@ -3,7 +3,8 @@
    It answers unpaid: nothing is owned and a purchase fails unless a test's own call to
    _em_AppleIAP_MarkPaid marked that product paid. Replies reach the object "AppleIAPAgent" through
    UnitySendMessage, which the host hands over with _em_SetUnitySendMessage. A product's info is built
-   from its id: the digits in the id are its price in cents (none: 99). */
+   from its id: the digits in the id are its price in cents (none: 99); an id holding "eur" is priced in
+   euros and written as a euro storefront writes it (1.299,99 €), any other in US dollars ($1,299.99). */
 #define _GNU_SOURCE
 #include <stdio.h>
 #include <stdlib.h>
@@ -63,7 +64,7 @@ const char *_em_AppleIAP_GetProductInfo(const char *productId)
 {
 	long cents = 0, digits = 0;
 	char whole[32], price[48], *p = price;
-	int n, i;
+	int n, i, euro = strstr(productId, "eur") != NULL;
 
 	if (!listed(products, productId))
 		return NULL;
@@ -73,15 +74,16 @@ const char *_em_AppleIAP_GetProductInfo(const char *productId)
 	if (!digits)
 		cents = 99;
 	n = sprintf(whole, "%ld", cents / 100);
-	*p++ = '$';
+	if (!euro)
+		*p++ = '$';
 	for (i = 0; i < n; i++) {
 		if (i > 0 && (n - i) % 3 == 0)
-			*p++ = ',';
+			*p++ = euro ? '.' : ',';
 		*p++ = whole[i];
 	}
-	sprintf(p, ".%02ld", cents % 100);
+	sprintf(p, euro ? ",%02ld €" : ".%02ld", cents % 100);
 	free(info);
-	asprintf(&info, "%s" DELIM "%s, sold by the StoreKit stand-in" DELIM "%s" DELIM "USD", productId, productId, price);
+	asprintf(&info, "%s" DELIM "%s, sold by the StoreKit stand-in" DELIM "%s" DELIM "%s", productId, productId, price, euro ? "EUR" : "USD");
 	return info;
 }
 
