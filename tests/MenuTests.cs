@@ -74,9 +74,10 @@ public class MenuTests
 			"\ngameOverPanel\n", "achievements view: YOUR_ACHIEVEMENT_ID_FIRST_MODERATE_PUZZLE, YOUR_ACHIEVEMENT_ID_FIRST_HARD_PUZZLE, "
 				+ "YOUR_ACHIEVEMENT_ID_SOLVE_HARD_FAST, YOUR_ACHIEVEMENT_ID_FIRST_EVIL_PUZZLE, YOUR_ACHIEVEMENT_ID_SOLVE_EVIL_FAST");
 
-		// NEVER: the next award no longer asks.
-		output = Play(NewDataFolder(), moderate + Tap("awardsDetailPanel/3-never") + hard);
-		InOrder(output, "Hard as Nails", "promptText: \n" + awards + "statusText: \n[" + awards + "2-no]\n", "3-never/text: OK");
+		// NEVER: the next award no longer asks, and ACHIEVEMENTS signs in and lists them.
+		output = Play(NewDataFolder(), moderate + Tap("awardsDetailPanel/3-never") + hard + Tap("awardsDetailPanel/2-no", "2") + "screen\n");
+		InOrder(output, "Hard as Nails", "promptText: \n" + awards + "statusText: \n[" + awards + "2-no]\n", "3-never/text: OK",
+			"\ngameOverPanel\n", "achievements view: ");
 	}
 
 	[Fact]

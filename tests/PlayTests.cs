@@ -63,10 +63,11 @@ public class PlayTests
 	[Fact]
 	public void ANewPlayerGoesThroughBothTutorialsAndTheFirstPuzzleToTheBoardList()
 	{
-		string output = Play(dir, To17002("screen\n") + Solve("sq6a", "17002") + "wait 4\nscreen\n" + Tap("tutorialThreePanel/DoneButton") + "screen\n");
+		string output = Play(dir, To17002("screen\n") + $"wait 6\nlook {P}hintText\n" + Solve("sq6a", "17002") + "wait 4\nscreen\n" + Tap("tutorialThreePanel/DoneButton") + "screen\n");
 		InOrder(output, "tutorialOnePanel\n", "TUTORIAL", "tutorialOnePanel\n", $"[{Root}tutorialOnePanel/nextButton]", "tutorialTwoPanel\n", "RULE 1:",
 			"tutorialTwoPanel\n", "EVERY PUZZLE HAS ONE SOLUTION", "DoneButton/text: PLAY", "playPanel\n", "hintText: This column has 1 open space, what is it?",
-			"puzzleNumber: #1 OF 3", "tutorialThreePanel\n", "puzzleTypeChoicePanel2\n", "title: SELECT BOARD", "name: 6 x 6");
+			"puzzleNumber: #1 OF 3", "hintText | tk2dTextMesh \"This column has 1 open space, what is it?\" RGBA(0.000, 0.655, 0.761, 1.000)",
+			"tutorialThreePanel\n", "puzzleTypeChoicePanel2\n", "title: SELECT BOARD", "name: 6 x 6");
 	}
 
 	[Fact]
@@ -75,7 +76,7 @@ public class PlayTests
 		InProgress(Blanks17003);
 		string output = Play(dir, Resume + $"screen\nlook {P}lockIcon\ntap {B}0\nlook {B}0\ntap {B}0\nlook {B}0\nlook {P}header\nwait 1.5\nlook {P}header\n" +
 			$"tap {B}6\nwait 0.2\nlook {B}6\nlook {P}lockIcon\ndrag {B}6 {B}12 {B}13 {B}14\nlook {B}12\nlook {B}14\n" +
-			$"hold {B}25 1\nlook zoomCamera\ntap {B}25\nlook {B}25\ntap {P}undoButton\nlook {B}25\nlook zoomCamera\nwait 1.5\nscreen\n" +
+			$"hold {B}25 1\nlook zoomCamera\ntap {B}25\nlook {B}25\ntap {P}undoButton\nlook {B}25\nlook zoomCamera\ntap {B}25\ntap {P}undoButton\nlook {B}25\nwait 1.5\nscreen\n" +
 			Tap("playPanel/menuButton", "10") + Tap("pausePanel/menuItems/2-resume", "0.5") + "screen\n" + Tap("playPanel/menuButton")
 			+ Tap("pausePanel/menuItems/5-quit") + Tap("startPanel/menuItems/3-settings") + Tap("settingsPanel/1-preferences")
 			+ Tap("preferencesPanel/6-ToggleValidation") + "key Escape\nwait 1\nkey Escape\nwait 1\n" + Resume.Substring(7) + $"look {B}14\n"
@@ -84,7 +85,7 @@ public class PlayTests
 		InOrder(output, "playPanel\n", "lockIcon | tk2dSprite  RGBA(1.000, 1.000, 1.000, 0.000)", "tile0 |", "overlay | tk2dSprite square ", "tile0 |", "overlay | tk2dSprite triangle ",
 			"tile6 |", "overlay | tk2dSprite square_noshadow", "lockIcon | tk2dSprite  RGBA(1.000, 1.000, 1.000, 0.7", "tile12 |", "overlay | tk2dSprite square ",
 			"tile14 |", "overlay | tk2dSprite square ", "zoomCamera | Camera", "tile25 |", "overlay | tk2dSprite square ",
-			"tile25 |", "overlay | tk2dSprite empty", "zoomCamera (inactive)", "playPanel\n", "playPanel\n", "tile14 |", "overlay | tk2dSprite square ");
+			"tile25 |", "overlay | tk2dSprite empty", "zoomCamera (inactive)", "tile25 |", "overlay | tk2dSprite empty", "playPanel\n", "playPanel\n", "tile14 |", "overlay | tk2dSprite square ");
 		string[] headers = output.Split("header\n  difficulty");
 		Assert.DoesNotContain("  error", headers[1]);
 		Assert.Contains("  error | tk2dTextMesh \"COLUMN HAS TOO MANY TRIANGLES\"", headers[2]);

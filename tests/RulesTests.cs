@@ -35,6 +35,11 @@ public class RulesTests : GameTest
 		Assert.Equal("boxCount 2 1", Validate("000000 000000 100000 010000 000000 000000"));
 		Assert.Equal("boxAdjacency 3 3", Validate("000000 000000 000223 000313 000000 000000"));
 		Assert.Equal("ok", Validate("000000 000000 000223 000310 000000 000000"));
+		// Two loose kinds: the second may stand alone in a full box.
+		LevelManager.Current.LooseBlockKeys = new[] { 1, 1 };
+		LevelManager.Current.AdjacentBlockKeys = new[] { 2, 2 };
+		Init("134000 234000 000000 000000 000000 000000");
+		Assert.Equal("ok", Validate("134000 234000 000000 000000 000000 000000"));
 	}
 
 	[Fact]

@@ -16,6 +16,7 @@ public class SavedStateTests : GameTest
 		Settings.IsMigratedToPlayerPrefs = false;
 		SaveGame.DeleteAll();
 		SaveGame.Load();
+		Assert.NotNull(SaveGame.LoadFromFile("default.sav"));
 		SaveGame.EnsureMigrated();
 		Assert.Equal(1, PlayerPrefs.GetInt("IsMigratedToPlayerPrefs"));
 		Assert.Equal(12, Settings.PackageCredits);

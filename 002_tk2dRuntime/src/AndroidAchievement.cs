@@ -16,15 +16,13 @@ public class AndroidAchievement : IAchievement {
 	{
 		reportCallback = callback;
 
-		// Handlers are attached before the progress check, so a throw below leaves them
-		// subscribed.
-		GPGManager.unlockAchievementSucceededEvent += UnlockAchievementSucceededCallback;
-		GPGManager.unlockAchievementFailedEvent += UnlockAchievementFailedCallback;
-
 		if (percentCompleted < 100.0)
 		{
 			throw new NotImplementedException();
 		}
+
+		GPGManager.unlockAchievementSucceededEvent += UnlockAchievementSucceededCallback;
+		GPGManager.unlockAchievementFailedEvent += UnlockAchievementFailedCallback;
 
 		PlayGameServices.unlockAchievement(id, true);
 	}
@@ -33,19 +31,20 @@ public class AndroidAchievement : IAchievement {
 
 	public void UnlockAchievementSucceededCallback(string s, bool b)
 	{
+		if (s != id) return;
 		if (reportCallback != null)
 		{
 			reportCallback(true);
 		}
 
-		// Detaching both handlers makes a later plugin event for another unlock skip this
-		// instance.
+		// Detaching both handlers makes a later plugin event for this id skip this instance.
 		GPGManager.unlockAchievementSucceededEvent -= UnlockAchievementSucceededCallback;
 		GPGManager.unlockAchievementFailedEvent -= UnlockAchievementFailedCallback;
 	}
 
 	public void UnlockAchievementFailedCallback(string achievementId, string error)
 	{
+		if (achievementId != id) return;
 		if (reportCallback != null)
 		{
 			reportCallback(false);

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -89,9 +90,13 @@ public class AudioManager : MonoBehaviour
             Debug.LogError("Clip is null: " + clipName);
         }
 
-        audio.clip = clip;
-        // The delay in seconds becomes samples at 44100 per second; 0.5 seconds gives 22050.
-        ulong delaySamples = (ulong)(delay * 44100);
-        audio.Play(delaySamples);
+        // A one-shot after the delay, so the music's clip and loop are left alone.
+        StartCoroutine(PlayOneShotAfter(clip, delay));
+    }
+
+    IEnumerator PlayOneShotAfter(AudioClip clip, float delay)
+    {
+        yield return new WaitForSeconds(delay);
+        audio.PlayOneShot(clip);
     }
 }

@@ -250,7 +250,7 @@ public class ListBox : MonoBehaviour
     
     // Item i covers panel-local y from itemHeight/2 - i*itemHeight down one height; e.g. height 40
     // and y -50 gives (20+50)/40 = 1.
-    int abstractIndex = (int)(((itemHeight / 2) - worldClickPoint.y) / itemHeight);
+    int abstractIndex = Mathf.FloorToInt(((itemHeight / 2) - worldClickPoint.y) / itemHeight);
     if(abstractIndex >= 0 && abstractIndex < numberOfItems)
     {
       return abstractIndex;

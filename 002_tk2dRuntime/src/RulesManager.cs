@@ -98,6 +98,7 @@ public class RulesManager
 		}
 
 		NumTileTypes = requiredCountByType.Keys.Count;
+		maxLooseKey = LevelManager.Current.LooseBlockKeys.Length;
 		
 		// Order matters: cell lists come before adjacency checks, and tallies read
 		// requiredCountByType, so both need the key map filled first.
@@ -107,8 +108,7 @@ public class RulesManager
 
 		SetupAdjacentIndices();
 
-		// Only keys above maxLooseKey get an accumulator list, and maxLooseKey stays 1, so this
-		// matches the key split only when a level has exactly one loose key.
+		// Only keys above maxLooseKey, the adjacent keys, get an accumulator list.
 		SetupForBoxAdjacencyTesting();
 	}
 

@@ -277,11 +277,13 @@ public class SaveGame {
 		
 		if ( stream.Length > 0 ) {
 			object o = binaryFormatter.Deserialize ( stream );
+			stream.Close ();
 			UnityEngine.Debug.Log ( "Load successful!" );
 			
 			return o;
 		} else {
 			UnityEngine.Debug.LogWarning ( "Stream.Length = 0!" );
+			stream.Close ();
 		}
 
 		return null;

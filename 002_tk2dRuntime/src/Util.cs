@@ -61,7 +61,7 @@ public static class Util {
 			}
 			
 			if (obj.GetChild(i).childCount > 0) {
-				ToggleVisibility(obj.GetChild(i), state);
+				ToggleVisibility2(obj.GetChild(i), state);
 			}
 		}
 	}

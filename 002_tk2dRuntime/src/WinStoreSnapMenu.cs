@@ -29,7 +29,10 @@ public class WinStoreSnapMenu : MonoBehaviour
 
 		// Applies a show request made before this instance existed.
 		if (IsShowing)
-			Show(true);
+		{
+			_showState.SetActive(true);
+			_hideState.SetActive(false);
+		}
 	}
 	
 	public static void Show(bool show)

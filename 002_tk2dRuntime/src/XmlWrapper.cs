@@ -31,9 +31,10 @@ public class XmlWrapper
 
     public XmlWrapperNode FindNodeByAttributeValue(string nodeName, string attributeName, string attributeValue){
         XmlWrapperNode ret = null;
-        ret = new XmlWrapperNode(doc.DocumentElement.SelectSingleNode(
+        XmlNode found = doc.DocumentElement.SelectSingleNode(
             String.Format("//{0}[@{1}={2}]",nodeName,attributeName,QuoteXPathLiteral(attributeValue))
-        ));
+        );
+        if (found != null) ret = new XmlWrapperNode(found);
         return ret;
     }
 
@@ -58,7 +59,8 @@ public class XmlWrapperNode {
 
     public XmlWrapperNode SelectSingleNode(string name){
         XmlWrapperNode ret = null;
-        ret = new XmlWrapperNode(node.SelectSingleNode(name));
+        XmlNode found = node.SelectSingleNode(name);
+        if (found != null) ret = new XmlWrapperNode(found);
         return ret;
     }
 

@@ -82,6 +82,7 @@ public class awardsDetailPanel : MonoBehaviourEx {
         }
         else
         {
+            isSharingUIMode = false;
             this.button1.gameObject.SetActive(false);
             // In this mode button2 opens the achievements UI and button3 just closes the panel.
             this.button2.gameObject.SetActive(true);

@@ -123,8 +123,9 @@ public class board : MonoBehaviourEx {
 				ShowLegendMessage("You can drag shapes to empty tiles instead of tapping. Try it!", 15);
 			}
 
-			// Hint prompts refresh after 5 idle seconds and stay hidden while an error is shown.
-			if (showHints && (Time.time - lastStackPushTime) > 5) {
+			// After 5 idle seconds a hidden hint prompt is looked for once a frame until it shows,
+			// and a shown one is hidden while an error is shown.
+			if (showHints && (Time.time - lastStackPushTime) > 5 && (!hintText.gameObject.activeSelf || errorsCurrentlyIndicated)) {
 				UpdateHint(showHints: !errorsCurrentlyIndicated);
 			}
 		}
@@ -183,6 +184,7 @@ public class board : MonoBehaviourEx {
 		
 		UndoUnit unit = undoStack.Pop();
 		UpdateGridCore(unit.index, unit.oldValue);
+		lastIndexPutOnUndoStack = -1;
 		UpdateTileVisuals();
 		
 		AudioManager.inst.PlayAudio("tileSetClip");
@@ -210,6 +212,7 @@ public class board : MonoBehaviourEx {
 		}
 		Settings.HaveRolledBackThisLevel = true;
 		lastStackPushTime = Time.time;
+		lastIndexPutOnUndoStack = -1;
 		// Cleared so the idle check does not validate the rolled-back board again straight away.
 		checkCountsNextIdle = false;
 		UpdateTileVisuals();
@@ -295,13 +298,12 @@ public class board : MonoBehaviourEx {
 	
 	public void UpdateGrid(int index, int kind) {
 
-		int oldValue = kind;
-
 		// Taps or drags on the same tile within 0.8 seconds are meant to share one undo entry
 		// rather than each pushing a new one.
 		if (index == lastIndexPutOnUndoStack && Time.time - lastStackPushTime < 0.8f) {
-			UndoUnit u = undoStack.Peek();
-			u.oldValue = oldValue;
+			UndoUnit u = undoStack.Pop();
+			u.newValue = kind;
+			undoStack.Push(u);
 		} else {
 			undoStack.Push(new UndoUnit() {
 				index = index,

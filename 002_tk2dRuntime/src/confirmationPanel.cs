@@ -46,6 +46,7 @@ public class confirmationPanel : MonoBehaviour {
     message = defaultMessage;
     header = defaultHeader;
     TwoButtonMode = defaultTwoButtonMode;
+    yesCallback = null;
   }
 
   void YesHandler()

@@ -60,7 +60,7 @@ public class dragHelpPanel : MonoBehaviour {
 			square1.transform.SetAlpha(1f);
 			yield return new WaitForSeconds(0.15f);
 
-			square2.transform.SetAlpha(2f);
+			square2.transform.SetAlpha(1f);
 			yield return new WaitForSeconds(0.4f);
 
 			hand.transform.SetAlpha(0f);

@@ -13,7 +13,7 @@ public class puzzleTypeChoicePanel2 : MonoBehaviour
     private ScrollPanel scrollPanel;
     private Transform slidingPanel;
     private bool isListLoaded = false;
-    private List<puzzleTypeChoiceButton> buttons;
+    private List<puzzleTypeChoiceButton> buttons = new List<puzzleTypeChoiceButton>();
 
     #endregion
 
@@ -39,8 +39,8 @@ public class puzzleTypeChoicePanel2 : MonoBehaviour
     }
 
     /// <summary>
-    /// EnsureListLoaded may run here before the package list loads. If so, the flag is set and the
-    /// list is never rebuilt.
+    /// Before the package list loads, EnsureListLoaded leaves the list for WaitForPackageManagerReady
+    /// to build.
     /// </summary>
     private void OnBeforeShow()
     {
@@ -66,7 +66,7 @@ public class puzzleTypeChoicePanel2 : MonoBehaviour
 
     private void EnsureListLoaded()
     {
-        if (!isListLoaded)
+        if (!isListLoaded && PackageManager.PackageListLoaded)
         {
             isListLoaded = true;
 
@@ -110,9 +110,8 @@ public class puzzleTypeChoicePanel2 : MonoBehaviour
                             numCompleted += pk.CompletedCount;
                         }
                     }
-                    // A group with zero puzzles gives 0/0. That is NaN in float, and casting it to
-                    // int gives an undefined value.
-                    int percentComplete = (int) (100f*numCompleted/numPuzzles);
+                    // A group with zero puzzles is 0% complete.
+                    int percentComplete = numPuzzles == 0 ? 0 : (int) (100f*numCompleted/numPuzzles);
                     button.PercentComplete = percentComplete;
                     button.packageCount = numPackages;
 

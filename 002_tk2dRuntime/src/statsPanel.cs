@@ -84,7 +84,7 @@ public class statsPanel : MonoBehaviour
 
 		pm.NumberPuzzlesTotal = nPuzTotal;
 		pm.NumberPuzzlesCompleted = nPuzComplete;
-		pm.PercentComplete = (int)(100f * nPuzComplete / nPuzTotal);
+		pm.PercentComplete = nPuzTotal == 0 ? 0 : (int)(100f * nPuzComplete / nPuzTotal);
 		pm.MinPuzzleTime = TimeSpan.FromSeconds(fastest);
 		pm.MaxPuzzleTime = TimeSpan.FromSeconds(slowest);
 		pm.TotalPuzzleTime = TimeSpan.FromSeconds(totalElapsed);

@@ -66,10 +66,9 @@ public class tutorialScript : MonoBehaviourEx
 			tiles.Add(t);
 
 			var goal = transform.FindChild("zoomable/goal" + i).GetComponent<tile>();
+			goal.ReadOnly = true;
 			goal.TileKind = goalValues[i];
 			goal.transform.FindChild("overlay").GetComponent<tk2dSprite>().scale = Vector3.one * 0.5f;
-
-			goal.ReadOnly = true;
 
 			arrows.Add(transform.FindChild("zoomable/arrow" + i).GetComponent<tk2dSprite>());
 		}
@@ -83,6 +82,7 @@ public class tutorialScript : MonoBehaviourEx
 		backButton.inst.Show();
 		
 		headerScript.inst.SetTitle("TUTORIAL");
+		skipping = false;
 		foreach(var t in this.tiles)
 		{
 			t.UseQuestionMarkForBlank = true;
@@ -97,8 +97,8 @@ public class tutorialScript : MonoBehaviourEx
 		nextButton.gameObject.SetActive(false);
 		message.SetActive(true);
 
-		// Repeats every 3 seconds until CheckIfSolved cancels it, and the method name string must
-		// match exactly.
+		// Repeats every 3 seconds until CheckIfSolved or OnDismiss cancels it, and the method name
+		// string must match exactly.
 		InvokeRepeating("FlashEmtpyWriteableTiles", 2, 3);
 		globals.BackButtonAction = BackHandler;
 	}
@@ -113,6 +113,7 @@ public class tutorialScript : MonoBehaviourEx
 	void OnDismiss()
 	{
 		globals.BackButtonAction = null;
+		CancelInvoke("FlashEmtpyWriteableTiles");
 	}
 
     void Update()

@@ -17,6 +17,7 @@ public class tutorialTwoScript : MonoBehaviour
 	int[] currBoard;
 	Transform message;
 	Transform textLegend;
+	Vector3 textLegendPosition;
 	int progress;
 	List<tk2dSprite> progressSprites;
 	float duration = 1f;
@@ -45,6 +46,7 @@ public class tutorialTwoScript : MonoBehaviour
 		messageHomePos = message.localPosition;
 		messageOffScreenPos = messageHomePos + new Vector3(1500, 0, 0);
 		this.textLegend = transform.FindChild("textLegend");
+		textLegendPosition = textLegend.localPosition;
 		this.progressSprites = new List<tk2dSprite>();
 		this.dots = transform.FindChild("dots");
 		// Five dots match the five coStepCompleted calls in coDoSteps; a sixth call would index
@@ -312,8 +314,7 @@ public class tutorialTwoScript : MonoBehaviour
 		var legend = boardContainer.FindChild("legend/legend").GetComponent<legend>();
 		legend.Populate(LevelManager.Current.LooseBlockKeys, LevelManager.Current.AdjacentBlockKeys, 0);
 		textLegend.GetComponent<legend>().Populate(LevelManager.Current.LooseBlockKeys, LevelManager.Current.AdjacentBlockKeys, 0);
-		// This shift accumulates on every show, because the position is never reset.
-		textLegend.localPosition += new Vector3(15, 0, 0);
+		textLegend.localPosition = textLegendPosition + new Vector3(15, 0, 0);
 	}
 
 	void RefreshLinks()
