@@ -1,8 +1,7 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class AudioManager : MonoBehaviour
+public class AudioManager : MonoBehaviourEx
 {
     public AudioClip gameOverClip, tileSetClip, wooshClip, bgmClip;
 
@@ -91,12 +90,6 @@ public class AudioManager : MonoBehaviour
         }
 
         // A one-shot after the delay, so the music's clip and loop are left alone.
-        StartCoroutine(PlayOneShotAfter(clip, delay));
-    }
-
-    IEnumerator PlayOneShotAfter(AudioClip clip, float delay)
-    {
-        yield return new WaitForSeconds(delay);
-        audio.PlayOneShot(clip);
+        ExecuteAfter(delay, () => audio.PlayOneShot(clip));
     }
 }
