@@ -1,4 +1,4 @@
-/* Stands in for the native iOS StoreKit bridge of the Apple IAP plug-in (001_part): the functions
+/* Stands in for the native iOS StoreKit bridge of the Apple IAP plug-in: the functions
    AppleIAPIOS calls through [DllImport("__Internal")]. Built as lib__Internal.so next to the program.
    It answers unpaid: nothing is owned and a purchase fails unless a test's own call to
    _em_AppleIAP_MarkPaid marked that product paid. Replies reach the object "AppleIAPAgent" through
