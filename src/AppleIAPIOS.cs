@@ -273,7 +273,7 @@ public class AppleIAPIOS
                 if (splitter.Length > 3)
                 {
                     string priceStr = splitter[2];
-                    priceStr = StripeNonNumbericChars(priceStr);
+                    priceStr = StripNonNumericChars(priceStr);
                     item = new AppleIAPItem();
                     item.title = splitter[0];
                     item.description = splitter[1];
@@ -346,7 +346,7 @@ public class AppleIAPIOS
     /// comma is that separator when one or two digits follow it (0,99 or 1.299,99); any other groups
     /// digits (1,200).
     /// </summary>
-    private static string StripeNonNumbericChars(string src)
+    private static string StripNonNumericChars(string src)
     {
         Regex regExp = new Regex("[^.,\\d]");
         string digits = regExp.Replace(src, "");

@@ -345,9 +345,9 @@ public class AwardsManager
             // of the remaining ids.
             AwardId awardId = (AwardId)Enum.Parse(typeof(AwardId), awardIdString);
 
-            SocialManager.ReportAchievementCompeleteByAwardName(awardId, (success) =>
+            SocialManager.ReportAchievementCompleteByAwardName(awardId, (success) =>
             {
-                Debug.Log("Callback from ReportAchievementCompeleteByAwardName: " + success);
+                Debug.Log("Callback from ReportAchievementCompleteByAwardName: " + success);
                 // Only a successful report removes the id; a failed one stays queued for the next
                 // call.
                 if (success)

@@ -427,8 +427,8 @@ public class LevelManager
 					if (package.Difficulty == Difficulty.hard) basepoints = 10;
 					if (package.Difficulty == Difficulty.evil) basepoints = 20;
 					
-					float tes = benchmarkBoardTypeMultiplier[package.CarouselGroup.BoardType] * speedBenchmarks[package.Difficulty];
-					speedBonusRatio = Mathf.Clamp01(1 - (completionTimeInSeconds / (tes)));
+					float benchmarkSeconds = benchmarkBoardTypeMultiplier[package.CarouselGroup.BoardType] * speedBenchmarks[package.Difficulty];
+					speedBonusRatio = Mathf.Clamp01(1 - (completionTimeInSeconds / (benchmarkSeconds)));
 					
 					score += basepoints + Mathf.RoundToInt(speedBonusRatio * basepoints * 0.5f);
 					

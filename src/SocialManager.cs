@@ -53,7 +53,7 @@ public class SocialManager : MonoBehaviourEx
 		}
 	}
 
-	public static void ReportAchievementCompeleteByAwardName(AwardId awardId, Action<bool> callback)
+	public static void ReportAchievementCompleteByAwardName(AwardId awardId, Action<bool> callback)
 	{
 		IAchievement achievement = Social.CreateAchievement();
 		achievement.id = ((ISocialPlatformEx)Social.Active).GetServiceAchievementNameFromAwardId(awardId);

@@ -77,7 +77,7 @@ public class awardsDetailPanel : MonoBehaviourEx {
 
             Util.UpdateText(this.button2.FindChild("text"), "LATER");
             Util.UpdateText(this.button3.FindChild("text"), "NEVER");
-            this.SetPrompText();
+            this.SetPromptText();
             this.SetIcon();
         }
         else
@@ -113,7 +113,7 @@ public class awardsDetailPanel : MonoBehaviourEx {
 
         Util.UpdateText(awardText, statusString);
     }
-    private void SetPrompText()
+    private void SetPromptText()
     {
         string promptString = String.Format("Record achievement{0} with {1}?",
             AwardsManager.CurrentAwards.Count == 1 ? string.Empty : "s",

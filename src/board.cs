@@ -572,14 +572,14 @@ public class board : MonoBehaviourEx {
 		// The board is centred on this transform, so the top edge sits at half the board height;
 		// distance below it, divided by cell height, gives the row. For example, with 4 rows of
 		// 100 units a local y of 120 lies 80 below the top edge, giving row 0.
-		float cameraOffsetal = BoardUtil.cellHeight * RulesManager.numRows / 2;
-		float d = (screenPos.y - cameraOffsetal) * -1f;
+		float topEdge = BoardUtil.cellHeight * RulesManager.numRows / 2;
+		float d = (screenPos.y - topEdge) * -1f;
 		int rowIndex = d < 0 ? -1 : (int)(d / BoardUtil.cellHeight);
 		
 		// The left edge sits at minus half the board width. With 4 columns of 100 units a local x
 		// of -50 is 150 from the edge, giving column 1.
-		float cameraOffsetal2 = (BoardUtil.cellWidth * RulesManager.numCols) / 2 * -1;
-		float d2 = screenPos.x - cameraOffsetal2;
+		float leftEdge = (BoardUtil.cellWidth * RulesManager.numCols) / 2 * -1;
+		float d2 = screenPos.x - leftEdge;
 		int colIndex = d2 < 0 ? -1 : (int)(d2 / BoardUtil.cellHeight);
 		
 		if (colIndex >= 0 && colIndex < RulesManager.numCols && rowIndex >= 0 && rowIndex < RulesManager.numRows) {

@@ -39,7 +39,7 @@ public class bootScript : MonoBehaviourEx
     ExecuteAfter(0.1f, () =>
     {
       // have to delay otherwise we hide ourselves
-      panelScript.DeactiveOtherPanels("splashPanel");
+      panelScript.DeactivateOtherPanels("splashPanel");
     });
 
     // Runs after the 0.1s deactivation above, so other panels are already off when services start.
@@ -48,13 +48,13 @@ public class bootScript : MonoBehaviourEx
       print("1");
       SocialManager.Init();
       print("2");
-      Step1_GetGlobaManifest();
+      Step1_GetGlobalManifest();
       print("3");
       DoBootMetrics();
       print("4");
       InitializeAds();
       print("5");
-      DoCustomExternalInitizations();
+      DoCustomExternalInitializations();
       print("6");
       // Hidden only after the steps above have run, in case any of them look it up by name first.
       GameObject.Find("prefabPlayground").SetActive(false);
@@ -84,7 +84,7 @@ public class bootScript : MonoBehaviourEx
     Metrics.CustomEvent("lifecycle", "boot " + url);
   }
 
-  void DoCustomExternalInitizations()
+  void DoCustomExternalInitializations()
   {
   }
 
@@ -93,7 +93,7 @@ public class bootScript : MonoBehaviourEx
     AdManager.SetAdEnablement(Settings.AdsEnabled);
   }
 
-  void Step1_GetGlobaManifest()
+  void Step1_GetGlobalManifest()
   {
     string manifestName = string.Format("manifest_{0}.xml", Settings.GetVal<string>("AppVersion"));
     string manifestFile = string.Format("{0}{1}", Settings.GetVal<string>("cdnFolder"), manifestName);

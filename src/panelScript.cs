@@ -107,7 +107,7 @@ public class panelScript : MonoBehaviourEx
     /// Hides every registered panel except the one keyed by caller. Caller must be the panel's
     /// GameObject name.
     /// </summary>
-    public static void DeactiveOtherPanels(string caller)
+    public static void DeactivateOtherPanels(string caller)
     {
         foreach (string p in Panels.Keys)
             if (p != caller)
@@ -139,14 +139,14 @@ public class panelScript : MonoBehaviourEx
             panelStack.Push(currentPanel);
 
         gameObject.SetActive(true);
-        coDoTransition(isBackAction, playSound);
+        DoTransition(isBackAction, playSound);
     }
 
     /// <summary>
-    /// Runs synchronously despite its name. Notifies both panels, slides the old one out at twice
+    /// Notifies both panels, slides the old one out at twice
     /// the speed, and slides this one in over 0.4 s.
     /// </summary>
-    private void coDoTransition(bool isBackAction, bool playSound)
+    private void DoTransition(bool isBackAction, bool playSound)
     {
         if (playSound && name != "splashPanel")
             AudioManager.inst.PlayAudio("wooshClip");

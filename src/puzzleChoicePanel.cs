@@ -230,12 +230,12 @@ public class puzzleChoicePanel : MonoBehaviourEx
         float ix = x;
         float iy = y;
         int id = 0;
-        GameObject draggable2Prefab = Resources.Load("puzzleChoiceTile") as GameObject;
+        GameObject tilePrefab = Resources.Load("puzzleChoiceTile") as GameObject;
         for (int r = 0; r < numRow; r++)
         {
             for (int c = 0; c < numCol; c++)
             {
-                GameObject tileObj = Instantiate(draggable2Prefab) as GameObject;
+                GameObject tileObj = Instantiate(tilePrefab) as GameObject;
                 tileObj.transform.parent = grid;
                 tileObj.transform.localPosition = new Vector3(x, y, 0);
                 tileObj.name = "tile_" + id;

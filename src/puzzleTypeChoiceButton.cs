@@ -65,7 +65,7 @@ public class puzzleTypeChoiceButton : MonoBehaviour
 
     #endregion
 
-    private System.Collections.Generic.List<bool> PackagdLockedStatuses = new System.Collections.Generic.List<bool>();
+    private System.Collections.Generic.List<bool> PackageLockedStatuses = new System.Collections.Generic.List<bool>();
 
     /// <summary>
     /// Rebuilds the gift icons, one per package, spaced 110 apart and starting at -count×110. With
@@ -77,11 +77,11 @@ public class puzzleTypeChoiceButton : MonoBehaviour
         Util.DestroyChildren(packagesContainer);
 
         float dx = 110f;
-        float x = -PackagdLockedStatuses.Count*dx;
-        foreach (bool packageIsLocked in PackagdLockedStatuses)
+        float x = -PackageLockedStatuses.Count*dx;
+        foreach (bool packageIsLocked in PackageLockedStatuses)
         {
-            GameObject liveSessionPrefab = Resources.Load("Sprite") as GameObject;
-            GameObject cloneGO = Instantiate(liveSessionPrefab) as GameObject;
+            GameObject giftPrefab = Resources.Load("Sprite") as GameObject;
+            GameObject cloneGO = Instantiate(giftPrefab) as GameObject;
             tk2dSprite sprite = cloneGO.GetComponent<tk2dSprite>();
             sprite.scale = Vector3.one*0.9f;
             sprite.SetSprite(packageIsLocked ? "gift_small_disabled" : "gift_small");
@@ -97,10 +97,10 @@ public class puzzleTypeChoiceButton : MonoBehaviour
     /// </summary>
     public void SetPackageStatuses(CarouselGroup cg)
     {
-        PackagdLockedStatuses.Clear();
+        PackageLockedStatuses.Clear();
         foreach (var package in cg.Packages)
         {
-            PackagdLockedStatuses.Add(package.IsLocked);
+            PackageLockedStatuses.Add(package.IsLocked);
         }
     }
 }

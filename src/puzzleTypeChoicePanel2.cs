@@ -80,29 +80,29 @@ public class puzzleTypeChoicePanel2 : MonoBehaviour
                 buttons = new List<puzzleTypeChoiceButton>();
                 for (int pc = 0; pc < PackageManager.CarouselGroups.Count; pc++)
                 {
-                    CarouselGroup package = PackageManager.CarouselGroups[pc];
-                    GameObject draggable2Prefab = Resources.Load("PuzzleTypeChoiceButton") as GameObject;
-                    GameObject draggable2GO = Instantiate(draggable2Prefab) as GameObject;
-                    puzzleTypeChoiceButton button = draggable2GO.GetComponent<puzzleTypeChoiceButton>();
+                    CarouselGroup group = PackageManager.CarouselGroups[pc];
+                    GameObject buttonPrefab = Resources.Load("PuzzleTypeChoiceButton") as GameObject;
+                    GameObject buttonGO = Instantiate(buttonPrefab) as GameObject;
+                    puzzleTypeChoiceButton button = buttonGO.GetComponent<puzzleTypeChoiceButton>();
 
                     buttons.Add(button);
 
                     // The group's index is stored as the button id. The press handler parses it
                     // back, so it must stay aligned with CarouselGroups.
-                    draggable2GO.GetComponent<dataBag>().Id = pc.ToString();
-                    draggable2GO.GetComponent<tk2dButton>().ButtonPressedEvent += puzzleTypeChoicePanel2_ButtonPressedEvent;
+                    buttonGO.GetComponent<dataBag>().Id = pc.ToString();
+                    buttonGO.GetComponent<tk2dButton>().ButtonPressedEvent += puzzleTypeChoicePanel2_ButtonPressedEvent;
 
-                    button.Title = package.DisplayName;
-                    button.looseKeys = package.looseKeys;
-                    button.adjacentKeys = package.adjacentKeys;
-                    button.SetPackageStatuses(package);
+                    button.Title = group.DisplayName;
+                    button.looseKeys = group.looseKeys;
+                    button.adjacentKeys = group.adjacentKeys;
+                    button.SetPackageStatuses(group);
                     int numPackages = 0;
                     int numLockedPackages = 0;
                     int numPuzzles = 0;
                     int numCompleted = 0;
                     foreach (Package pk in PackageManager.Packages)
                     {
-                        if (pk.CarouselGroup == package)
+                        if (pk.CarouselGroup == group)
                         {
                             numPackages++;
                             if (pk.IsLocked) numLockedPackages++;
@@ -115,10 +115,10 @@ public class puzzleTypeChoicePanel2 : MonoBehaviour
                     button.PercentComplete = percentComplete;
                     button.packageCount = numPackages;
 
-                    draggable2GO.transform.parent = slidingPanel;
+                    buttonGO.transform.parent = slidingPanel;
                     // Buttons are stacked 380 apart starting at y = -300. The scroll extent is -y
                     // - 800. For example, 3 groups leave y at -1440, giving an extent of 640.
-                    draggable2GO.transform.localPosition = new Vector3(4f + 112f, y, -0.1f);
+                    buttonGO.transform.localPosition = new Vector3(4f + 112f, y, -0.1f);
                     y -= 380f;
                 }
                 scrollPanel.Initialize(-200f, -y - 800f);
@@ -137,9 +137,9 @@ public class puzzleTypeChoicePanel2 : MonoBehaviour
             return;
 
         string id = source.GetComponent<dataBag>().Id;
-        CarouselGroup t = PackageManager.CarouselGroups[int.Parse(id)];
-        print(t.DisplayName);
-        LevelManager.SelectedCarouselGroup = t;
+        CarouselGroup group = PackageManager.CarouselGroups[int.Parse(id)];
+        print(group.DisplayName);
+        LevelManager.SelectedCarouselGroup = group;
 
 
         panelScript.Panels["packageChoicePanel"].Show(false);

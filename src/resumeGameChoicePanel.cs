@@ -50,10 +50,10 @@ public class resumeGameChoicePanel : MonoBehaviourEx
 			string savedLegend = PlayerSafePrefs.GetCustomString("progress_legend_" + id);
 			if (!string.IsNullOrEmpty(savedLegend))
 			{
-				int[] itemIds;
-				int[] counts;
-				LevelManager.DecodeLegendInfo(PlayerSafePrefs.GetCustomString("progress_legend_" + id), out itemIds, out counts);
-				go.transform.FindChild("legend").GetComponent<legend>().Populate(itemIds, counts, -1);
+				int[] looseKeys;
+				int[] adjacentKeys;
+				LevelManager.DecodeLegendInfo(PlayerSafePrefs.GetCustomString("progress_legend_" + id), out looseKeys, out adjacentKeys);
+				go.transform.FindChild("legend").GetComponent<legend>().Populate(looseKeys, adjacentKeys, -1);
 				go.transform.FindChild("legend").localScale = Vector3.one * 0.7f;
 			}
 

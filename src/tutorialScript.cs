@@ -99,7 +99,7 @@ public class tutorialScript : MonoBehaviourEx
 
 		// Repeats every 3 seconds until CheckIfSolved or OnDismiss cancels it, and the method name
 		// string must match exactly.
-		InvokeRepeating("FlashEmtpyWriteableTiles", 2, 3);
+		InvokeRepeating("FlashEmptyWriteableTiles", 2, 3);
 		globals.BackButtonAction = BackHandler;
 	}
 
@@ -113,7 +113,7 @@ public class tutorialScript : MonoBehaviourEx
 	void OnDismiss()
 	{
 		globals.BackButtonAction = null;
-		CancelInvoke("FlashEmtpyWriteableTiles");
+		CancelInvoke("FlashEmptyWriteableTiles");
 	}
 
     void Update()
@@ -175,7 +175,7 @@ public class tutorialScript : MonoBehaviourEx
 
 		if(solved)
 		{
-			CancelInvoke("FlashEmtpyWriteableTiles");
+			CancelInvoke("FlashEmptyWriteableTiles");
 			nextButton.gameObject.SetActive(true);
 			message.SetActive(false);
 		}
@@ -185,7 +185,7 @@ public class tutorialScript : MonoBehaviourEx
 	/// InvokeRepeating keeps firing while the object is inactive, so this guard skips the demo when
 	/// the panel is hidden.
 	/// </summary>
-	void FlashEmtpyWriteableTiles()
+	void FlashEmptyWriteableTiles()
 	{
 		// must have this day-dreaming guard
 		if(!gameObject.activeSelf)

@@ -215,8 +215,8 @@ public class tutorialTwoScript : MonoBehaviour
     /// </summary>
     IEnumerator WaitForTile(params int[] vals)
 	{
-		CancelInvoke("FlashEmtpyWriteableTiles");
-		InvokeRepeating("FlashEmtpyWriteableTiles", 1, 3);
+		CancelInvoke("FlashEmptyWriteableTiles");
+		InvokeRepeating("FlashEmptyWriteableTiles", 1, 3);
 		while(true)
 		{
 			bool allFound = true;
@@ -235,7 +235,7 @@ public class tutorialTwoScript : MonoBehaviour
 
 			if(allFound)
 			{
-				CancelInvoke("FlashEmtpyWriteableTiles");
+				CancelInvoke("FlashEmptyWriteableTiles");
 				yield break;
 			}
 
@@ -363,7 +363,7 @@ public class tutorialTwoScript : MonoBehaviour
 		progress += 1;
 	}
 
-	void FlashEmtpyWriteableTiles()
+	void FlashEmptyWriteableTiles()
 	{
 		// must have this day-dreaming guard
 		if(!gameObject.activeSelf)
