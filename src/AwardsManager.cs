@@ -417,9 +417,8 @@ public class AwardsManager
             Debug.Log("EnsureServiceAwardedAchievementsAreAlsoGrantedLocally");
             foreach (AwardId awardId in AllAwards.Keys)
             {
-                string nativeId = string.Empty;
                 // Assumes Social.Active implements ISocialPlatformEx; the cast throws otherwise.
-                nativeId = ((ISocialPlatformEx)Social.Active).GetServiceAchievementNameFromAwardId(awardId);
+                string nativeId = ((ISocialPlatformEx)Social.Active).GetServiceAchievementNameFromAwardId(awardId);
                 Debug.Log("ESA-A");
                 IAchievement achievement = achievementsCopy.Find((ach) => ach.id == nativeId);
                 if (achievement != null)

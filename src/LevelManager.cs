@@ -108,7 +108,7 @@ public class LevelManager
         current.BoardType = SelectedBoardType;
 
 		// parse the xml file
-		string path = string.Format("data/" + SelectedPackage.Id);
+		string path = "data/" + SelectedPackage.Id;
 		TextAsset ta = Resources.Load(path) as TextAsset;
 		string xml = ta.text;
 		XmlWrapper xw = new XmlWrapper();
@@ -350,10 +350,10 @@ public class LevelManager
 	
 	public static string GetBoardTypeDisplayString(BoardType bt)
 	{
-        if (bt == BoardType.square3x3) return string.Format("9 x 9");
-        else if (bt == BoardType.square4x3) return string.Format("12 x 12");
-        else if (bt == BoardType.square4x2) return string.Format("8 x 8");
-        else if (bt == BoardType.square3x2) return string.Format("6 x 6");
+        if (bt == BoardType.square3x3) return "9 x 9";
+        else if (bt == BoardType.square4x3) return "12 x 12";
+        else if (bt == BoardType.square4x2) return "8 x 8";
+        else if (bt == BoardType.square3x2) return "6 x 6";
 
 		throw new System.NotImplementedException();
 	}
@@ -384,7 +384,7 @@ public class LevelManager
 	public static System.TimeSpan GetBestCompletedPuzzleTime(string puzzleId)
 	{
 		int seconds = PlayerSafePrefs.GetCustomInt("completed_" + puzzleId, 0);
-		return System.TimeSpan.FromSeconds((double) seconds);
+		return System.TimeSpan.FromSeconds(seconds);
 	}
 	
 	// support stuff
@@ -428,7 +428,7 @@ public class LevelManager
 					if (package.Difficulty == Difficulty.evil) basepoints = 20;
 					
 					float benchmarkSeconds = benchmarkBoardTypeMultiplier[package.CarouselGroup.BoardType] * speedBenchmarks[package.Difficulty];
-					speedBonusRatio = Mathf.Clamp01(1 - (completionTimeInSeconds / (benchmarkSeconds)));
+					speedBonusRatio = Mathf.Clamp01(1 - (completionTimeInSeconds / benchmarkSeconds));
 					
 					score += basepoints + Mathf.RoundToInt(speedBonusRatio * basepoints * 0.5f);
 					

@@ -100,10 +100,9 @@ public class ListBox : MonoBehaviour
     }
     foreach(GameObject item in items)
     {
-      bool isVisible = true;
       // With clipping on, an item shows only when its whole height fits within panelHalfHeight of
       // the list centre.
-      isVisible = Mathf.Abs(panelTrans.parent.position.y - item.transform.position.y) + (itemHeight * 0.5f) < panelHalfHeight;
+      bool isVisible = Mathf.Abs(panelTrans.parent.position.y - item.transform.position.y) + (itemHeight * 0.5f) < panelHalfHeight;
       Util.ToggleVisibility(item, isVisible);
     }
   }

@@ -104,8 +104,6 @@ public class SocialManager : MonoBehaviourEx
 	
 	public static string GetServiceAchievementNameFromAwardIdForIOS(AwardId awardId)
 	{
-		string str = "flowdoku_" + awardId.ToString();
-		
-		return str;
+		return "flowdoku_" + awardId.ToString();
 	}
 }

@@ -383,7 +383,7 @@ public class board : MonoBehaviourEx {
 			isPlaying = false;
 			// Checked before SaveCompletedPuzzleTime, because after that call the best time is no
 			// longer zero.
-			AwardsManager.WasPuzzleAlreadySolved = LevelManager.GetBestCompletedPuzzleTime(LevelManager.Current.PuzzleId) != TimeSpan.Zero;;
+			AwardsManager.WasPuzzleAlreadySolved = LevelManager.GetBestCompletedPuzzleTime(LevelManager.Current.PuzzleId) != TimeSpan.Zero;
 			LevelManager.SaveCompletedPuzzleTime(TimeSpan.FromSeconds(elapsedTime));
 			LevelManager.SelectedPackage.UpdateCompletedCount();
 			LevelManager.DeleteSavedProgress();
@@ -639,7 +639,7 @@ public class board : MonoBehaviourEx {
 
 	void OnLongTap() {
 		
-		Vector2 point = (Vector2)Input.mousePosition;
+		Vector2 point = Input.mousePosition;
 		int index = GetTouchedTileIndex(point, false);
 		if (index != -1) {
 			boxZoom.Show (RulesManager.GetBoxIndexFromTileIndex (index));
@@ -650,7 +650,7 @@ public class board : MonoBehaviourEx {
 	}
 
 	void OnTap() {
-		Vector2 point = (Vector2)Input.mousePosition;
+		Vector2 point = Input.mousePosition;
 		if (!isPlaying) {
 			return;
 		}
@@ -691,7 +691,7 @@ public class board : MonoBehaviourEx {
 	double lastDragStartTime;
 	
 	void OnDraggingStart() {
-		Vector2 point = (Vector2)Input.mousePosition;
+		Vector2 point = Input.mousePosition;
 
 		if (!isPlaying) {
 			return;
@@ -711,7 +711,7 @@ public class board : MonoBehaviourEx {
 	int successfulDragCount;
 	
 	void OnDragging() {
-		Vector2 point = (Vector2)Input.mousePosition;
+		Vector2 point = Input.mousePosition;
 
 		if (!isPlaying) {
 			return;

@@ -59,7 +59,7 @@ public class resumeGameChoicePanel : MonoBehaviourEx
 
 			go.transform.parent = slidingPanel;
 			go.transform.localPosition = new Vector3(0f, yPos, 0f);
-			go.GetComponent<tk2dButton>().ButtonPressedEvent += new tk2dButton.ButtonHandlerDelegate(resumeGameChoicePanel_ButtonPressedEvent);
+			go.GetComponent<tk2dButton>().ButtonPressedEvent += resumeGameChoicePanel_ButtonPressedEvent;
 			go.GetComponent<listBoxItem>().Id = id;
 			yPos += offset;
 		}

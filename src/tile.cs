@@ -110,11 +110,11 @@ public class tile : MonoBehaviourEx
 			if(isOn)
 			{
 				var link_pos = Vector3.zero;
-				if((d == dir.e))
+				if(d == dir.e)
 				{
 					link_pos.x = linkPosMag;
 				}
-				else if((d == dir.w))
+				else if(d == dir.w)
 				{
 					link_pos.x = -linkPosMag;
 				}
