@@ -80,7 +80,7 @@ public class LevelManager
         Current.LastKnownGoodBoard = new int[NumTiles];
         for (int i = 0; i < NumTiles; i++)
         {
-            if (Current.CurrentBoard[i] != 0 && Current.CurrentBoard[i] == Current.SolvedBoard[i])
+            if (Current.CurrentBoard[i] != RulesManager.BLANK_KEY && Current.CurrentBoard[i] == Current.SolvedBoard[i])
             {
                 Current.LastKnownGoodBoard[i] = Current.CurrentBoard[i];
             }
@@ -146,7 +146,7 @@ public class LevelManager
 			if (i < cells.Length)
 			{
 				int index = int.Parse(cells[i]);
-				current.StartBoard[index] = 0;
+				current.StartBoard[index] = RulesManager.BLANK_KEY;
 			}
 		}
 		
@@ -187,7 +187,7 @@ public class LevelManager
 	{
         for (int i = 0; i < NumTiles; i++)
         {
-            if (Current.CurrentBoard[i] != 0 && Current.CurrentBoard[i] != Current.SolvedBoard[i])
+            if (Current.CurrentBoard[i] != RulesManager.BLANK_KEY && Current.CurrentBoard[i] != Current.SolvedBoard[i])
             {
                 return false;
             }
@@ -202,7 +202,7 @@ public class LevelManager
 
         for (int i = 0; i < NumTiles; i++)
         {
-            if (Current.CurrentBoard[i] != 0 && Current.CurrentBoard[i] != Current.SolvedBoard[i])
+            if (Current.CurrentBoard[i] != RulesManager.BLANK_KEY && Current.CurrentBoard[i] != Current.SolvedBoard[i])
             {
                 count++;
             }
@@ -236,7 +236,7 @@ public class LevelManager
 	{
         for (int i = 0; i < LevelManager.NumTiles; i++)
         {
-            if (Current.CurrentBoard[i] == 0)
+            if (Current.CurrentBoard[i] == RulesManager.BLANK_KEY)
             {
                 return false;
             }

@@ -198,7 +198,7 @@ public class RulesManager
 
 		for (int i = 0; i < range.Length; ++i)
 		{
-			if (currBoard[range[i]] == 0)
+			if (currBoard[range[i]] == BLANK_KEY)
 			{
 				++count;
 			}
@@ -341,7 +341,7 @@ public class RulesManager
 			int key = currBoard[absIndex];
 			
 			// Any blank in the box passes it at once, so adjacency is only judged for full boxes.
-			if (key == 0)
+			if (key == BLANK_KEY)
 			{
 				// don't evaluate this group since it's incomplete
 				return true;
@@ -625,7 +625,7 @@ public class RulesManager
 		if (isIncremental)
 		{
 			var oldkey = RulesManager.currBoard[index];
-			if (oldkey != 0)
+			if (oldkey != BLANK_KEY)
 			{
 				rowTallies[oldkey][rowIndex]--;
 				colTallies[oldkey][colIndex]--;
@@ -633,7 +633,7 @@ public class RulesManager
 			}
 		}
 
-		if (newkey != 0)
+		if (newkey != BLANK_KEY)
 		{
 			rowTallies[newkey][rowIndex]++;
 			colTallies[newkey][colIndex]++;
@@ -707,7 +707,7 @@ public class RulesManager
 		
 		for (int i = 0; i < currBoard.Length; ++i)
 		{
-			if (currBoard[i] != 0)
+			if (currBoard[i] != BLANK_KEY)
 				continue;
 			
 			if (candidateIndex == -1)

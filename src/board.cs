@@ -261,7 +261,7 @@ public class board : MonoBehaviourEx {
 		
 		for (int i = 0; i < RulesManager.numTiles; i++) {
 			tile script = tiles[i];
-			bool isGiven = LevelManager.Current.StartBoard[i] != 0;
+			bool isGiven = LevelManager.Current.StartBoard[i] != RulesManager.BLANK_KEY;
 			tiles[i].IsGivenCell = isGiven;
 			script.ReadOnly = isGiven;
 			tiles[i].GetComponent<tk2dButton>().enabled = false;
@@ -355,7 +355,7 @@ public class board : MonoBehaviourEx {
 		// Clearing a tile validates at once because removing a shape can only clear errors.
 		// Placing a shape defers validation to the idle check in Update.
 		if (!isPainting) {
-			if (kind == 0) {
+			if (kind == RulesManager.BLANK_KEY) {
 				ValidateBoardForErrors();
 			} else {
 				checkCountsNextIdle = true;
@@ -645,7 +645,7 @@ public class board : MonoBehaviourEx {
 			boxZoom.Show (RulesManager.GetBoxIndexFromTileIndex (index));
 			// Resetting the drag kind means the press that opened the zoom does not go on to paint
 			// tiles.
-			draggingTileKind = 0;
+			draggingTileKind = RulesManager.BLANK_KEY;
 		}
 	}
 
@@ -725,7 +725,7 @@ public class board : MonoBehaviourEx {
 			// Only empty tiles other than the start tile get painted, so dragging never overwrites
 			// a placed shape.
 			if (draggingTileKind > 0 && index != dragStartIndex) {
-				if (kind == 0) {
+				if (kind == RulesManager.BLANK_KEY) {
 					if (boxZoom.IsZoomMode && !boxZoom.IsTileIndexInCurrentZoom(index)) {
 						// they managed to drag out of the zoom range? ok done
 						return;
@@ -751,7 +751,7 @@ public class board : MonoBehaviourEx {
 				}
 			} else {
 				// we need to adopt the kind of the thing we first dragged over. in this case, maybe the user first dragged over a shape
-				if (draggingTileKind == -1 && kind != 0) {
+				if (draggingTileKind == -1 && kind != RulesManager.BLANK_KEY) {
 					draggingTileKind = kind;
 				}
 			}
@@ -834,7 +834,7 @@ public class board : MonoBehaviourEx {
 			yield return new WaitForSeconds(0.6f);
 			bool keepGoing = false;
 			for (int i = 0; i < LevelManager.Current.CurrentBoard.Length; i++) {
-				if (LevelManager.Current.CurrentBoard[i] == 0) {
+				if (LevelManager.Current.CurrentBoard[i] == RulesManager.BLANK_KEY) {
 					keepGoing = true;
 					ShowOneHint(delay: false);
 					break;

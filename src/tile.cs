@@ -45,7 +45,7 @@ public class tile : MonoBehaviourEx
 		originalSize = Vector3.one * 256f;
 		// Setting TileKind through the property here loads the overlay sprite and colour, so a
 		// fresh tile never shows a stale sprite.
-		TileKind = 0;
+		TileKind = RulesManager.BLANK_KEY;
 		ReadOnly = false;
 	}
 	void Start()
@@ -133,7 +133,7 @@ public class tile : MonoBehaviourEx
 				link.transform.localEulerAngles = new Vector3(0, 0, ((int)d % 2 == 0) ? 90 : 0);
 				
 				// change the color of the link to match tileKind
-				if(tileKind != 0)
+				if(tileKind != RulesManager.BLANK_KEY)
 				{
 					var color = ThemeManager.ColorForShape(tileKind);
 					color.a = 0.5f;   // arbitrary to make it half transparent

@@ -86,7 +86,7 @@ public class tutorialScript : MonoBehaviourEx
 		foreach(var t in this.tiles)
 		{
 			t.UseQuestionMarkForBlank = true;
-			t.TileKind = 0;
+			t.TileKind = RulesManager.BLANK_KEY;
 			t.ReadOnly = false;
 		}
 		foreach(var arrow in this.arrows)
@@ -195,7 +195,7 @@ public class tutorialScript : MonoBehaviourEx
 		
 		for(int i = 0; i < tiles.Count; i++)
 		{
-			if(!tiles[i].ReadOnly && tiles[i].TileKind == 0)
+			if(!tiles[i].ReadOnly && tiles[i].TileKind == RulesManager.BLANK_KEY)
 			{
 				// This offset places the hand sprite's fingertip over the tile. Only the first
 				// eligible tile gets the demo.
