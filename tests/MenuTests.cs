@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 using static GameRun;
 
-// The menus end to end, one game run per job (issue 4, jobs 6-10): resume, stats and info, awards,
+// The menus end to end, one game run each: resume, stats and info, awards,
 // settings, and help, credits, debug, quit and the back key.
 public class MenuTests
 {
