@@ -6,8 +6,8 @@ public class AppleIAPItem
     public string title = string.Empty; // title of the item as indicated on the in-app store
     public string description = string.Empty; // description of the item as indicated on the in-app store
     /// <summary>
-    /// Parsed after every character except digits, '.' and '^' is removed. For example, "$1,299.99"
-    /// becomes 1299.99.
+    /// Parsed from the localized price: the last dot or comma before one or two digits is the decimal
+    /// point, so "$1,299.99" and "1.299,99 €" both become 1299.99.
     /// </summary>
     public float price = 0f; // price of the item as indicated on the in-app store (* warning: this is not precise)
     public string currency = string.Empty; // currency of the item as indicated on the in-app store
