@@ -17,8 +17,6 @@ public static class Settings
     public static bool HasSeenDragHelpThisSession = false;
     public static bool HasSeenZoomHelpThisSession = false;
 
-    private static Dictionary<string, int> ge;
-
     public static void Init()
     {
         if (initialized) return;

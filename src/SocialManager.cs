@@ -100,8 +100,6 @@ public class SocialManager : MonoBehaviourEx
 		}
 	}
 
-	static Dictionary<string, int> ee = null;
-	
 	public static string GetServiceAchievementNameFromAwardIdForIOS(AwardId awardId)
 	{
 		return "flowdoku_" + awardId.ToString();

@@ -7,8 +7,6 @@ using UnityEngine;
 /// </summary>
 public class tutorialThreeScript : MonoBehaviour
 {
-	static Action gm;
-
 	void OnBeforeShow()
 	{
 		headerScript.inst.SetTitle("TUTORIAL");
