@@ -9,9 +9,6 @@ using UnityEngine;
 /// </summary>
 public static class ThemeManager {
 
-    static ThemeManager() {
-    }
-
     static private Dictionary<ThemeItem, Color> colors;
     static private Dictionary<ThemeItem, Color> Colors {
         get {
